@@ -140,7 +140,7 @@ namespace CtrlSetup
                 // here before any message box is shown.
                 parentForm.InfoStepProgress = InfoStep.Complete;
 
-                if (task.Result != ResultCode.Success)
+                if (task.Result != ResultCode.OK)
                 {
                     string strErrMes = CommonFunc.GetErrorMessage(task.Result);
                     MessageBox.Show(parentForm, strErrMes, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -158,7 +158,7 @@ namespace CtrlSetup
             if ((parentForm.FWDataFile.MIB != parentForm.ControllerType.MibID) ||
                 (parentForm.FWDataFile.DB != parentForm.ControllerType.DbID))
             {
-                result = ResultCode.ErrUpdFileNothing;
+                result = ResultCode.E_FileNotExist;
                 string strErrMes2 = CommonFunc.GetErrorMessage(result);
                 MessageBox.Show(parentForm, strErrMes2, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 parentForm.PerformClickBack();
@@ -168,7 +168,7 @@ namespace CtrlSetup
             // Hardware check
             if (parentForm.CurHardwareType[1] > 1)
             {
-                result = ResultCode.ErrUpdFileType;
+                result = ResultCode.E_HardwareType;
                 string strErrMes = CommonFunc.GetErrorMessage(result);
                 MessageBox.Show(parentForm, strErrMes, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 parentForm.PerformClickBack();
@@ -180,7 +180,7 @@ namespace CtrlSetup
             {
                 ControllerManager.LicenseInfo licenseInfo;
                 result = ctrlManager.GetUpgradeLicensekey(out licenseInfo);
-                if (result != ResultCode.Success)
+                if (result != ResultCode.OK)
                 {
                     string strErrMes2 = CommonFunc.GetErrorMessage(result);
                     MessageBox.Show(parentForm, strErrMes2, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -228,7 +228,7 @@ namespace CtrlSetup
 
             // Auth disable confirmation
             result = DecideAuthDisableState();
-            if (result != ResultCode.Success)
+            if (result != ResultCode.OK)
             {
                 string strErrMes = CommonFunc.GetErrorMessage(result);
                 MessageBox.Show(parentForm, strErrMes, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -273,7 +273,7 @@ namespace CtrlSetup
         {
             // Disconnect
             ResultCode result = ctrlManager.Disconnect();
-            if (result != ResultCode.Success)
+            if (result != ResultCode.OK)
             {
                 string strErrMes = CommonFunc.GetErrorMessage(result);
                 MessageBox.Show(parentForm, strErrMes, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -348,7 +348,7 @@ namespace CtrlSetup
             // CtrlMan
             parentForm.InfoStepProgress = InfoStep.CtrlReading;
             ResultCode result = GetControllerInfo();
-            if (result != ResultCode.Success)
+            if (result != ResultCode.OK)
             {
                 return result;
             }
@@ -356,13 +356,13 @@ namespace CtrlSetup
             // GetNewFirmwareInfo
             parentForm.InfoStepProgress = InfoStep.FileLoading;
             result = GetNewFirmwareInfo();
-            if (result != ResultCode.Success)
+            if (result != ResultCode.OK)
             {
                 return result;
             }
 
             parentForm.InfoStepProgress = InfoStep.Complete;
-            return ResultCode.Success;
+            return ResultCode.OK;
         }
 
         private ResultCode GetControllerInfo()
@@ -375,7 +375,7 @@ namespace CtrlSetup
             result = ctrlManager.GetControllerName(out strTmp);
             // A controller name that cannot be read is allowed and the returned value is stored as
             // it stands.
-            if (result != ResultCode.Success && result != ResultCode.ErrNotReadCtrlName)
+            if (result != ResultCode.OK && result != ResultCode.E_NotReadCtrlName)
             {
                 return result;
             }
@@ -383,8 +383,8 @@ namespace CtrlSetup
 
             // SerialNo
             result = ctrlManager.GetSerialNo(out strTmp);
-            // The serial number tolerates the same ErrNotReadCtrlName code as the controller name.
-            if (result != ResultCode.Success && result != ResultCode.ErrNotReadCtrlName)
+            // The serial number tolerates the same E_NotReadCtrlName code as the controller name.
+            if (result != ResultCode.OK && result != ResultCode.E_NotReadCtrlName)
             {
                 return result;
             }
@@ -392,7 +392,7 @@ namespace CtrlSetup
 
             // MAC
             result = ctrlManager.GetMacAddress(out naddr);
-            if (result != ResultCode.Success)
+            if (result != ResultCode.OK)
             {
                 return result;
             }
@@ -401,7 +401,7 @@ namespace CtrlSetup
             // IP
             System.Net.IPAddress ip, subnet;
             result = ctrlManager.GetIpAddress(out ip, out subnet);
-            if (result != ResultCode.Success)
+            if (result != ResultCode.OK)
             {
                 return result;
             }
@@ -411,7 +411,7 @@ namespace CtrlSetup
             // HardwareType
             byte[] hwtype;
             result = ctrlManager.GetHardwareType(out hwtype);
-            if (result != ResultCode.Success)
+            if (result != ResultCode.OK)
             {
                 return result;
             }
@@ -423,7 +423,7 @@ namespace CtrlSetup
             {
                 bool enable;
                 result = ctrlManager.GetPasswordEnabled(out enable);
-                if (result != ResultCode.Success)
+                if (result != ResultCode.OK)
                 {
                     return result;
                 }
@@ -434,7 +434,7 @@ namespace CtrlSetup
                 {
                     bool exist;
                     result = ctrlManager.GetAuthPasswordExist(out exist);
-                    if (result != ResultCode.Success)
+                    if (result != ResultCode.OK)
                     {
                         return result;
                     }
@@ -442,7 +442,7 @@ namespace CtrlSetup
                 }
             }
 
-            return ResultCode.Success;
+            return ResultCode.OK;
         }
 
         /// <summary>
@@ -456,7 +456,7 @@ namespace CtrlSetup
             // Directory exist
             if (Directory.Exists(parentForm.FWDataFolder) == false)
             {
-                return ResultCode.ErrUpdFileNothing;
+                return ResultCode.E_FileNotExist;
             }
 
             // Filename
@@ -484,12 +484,12 @@ namespace CtrlSetup
             }
             catch (Exception)
             {
-                return ResultCode.ErrUpdFileRead;
+                return ResultCode.E_FileRead;
             }
 
             // Unpack
             result = parentForm.FWDataFile.Unpack(strPackingFile);
-            if (result != ResultCode.Success)
+            if (result != ResultCode.OK)
             {
                 return result;
             }
@@ -501,7 +501,7 @@ namespace CtrlSetup
             parentForm.NewMacAddress = parentForm.CurMacAddress;
             parentForm.NewAuthEnable = parentForm.CurAuthEnable;
 
-            return ResultCode.Success;
+            return ResultCode.OK;
         }
 
         /// <summary>
@@ -522,7 +522,7 @@ namespace CtrlSetup
             {
                 parentForm.AuthDisableVisible = false;
                 parentForm.AuthDisableChangeable = false;
-                return ResultCode.Success;
+                return ResultCode.OK;
             }
 
             if (parentForm.InstallType == InstallType.Upgrade)
@@ -530,13 +530,13 @@ namespace CtrlSetup
                 if (parentForm.CurAuthEnable == false)
                 {
                     parentForm.AuthDisableVisible = false;
-                    return ResultCode.Success;
+                    return ResultCode.OK;
                 }
 
                 if (parentForm.CurPasswordExist)
                 {
                     parentForm.AuthDisableVisible = false;
-                    return ResultCode.Success;
+                    return ResultCode.OK;
                 }
             }
 
@@ -554,7 +554,7 @@ namespace CtrlSetup
                 parentForm.AuthDisableUnderstand = false;
             }
 
-            return ResultCode.Success;
+            return ResultCode.OK;
         }
     }
 

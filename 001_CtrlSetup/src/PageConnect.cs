@@ -50,12 +50,12 @@ namespace CtrlSetup {
             // Connect may leave a half-open session on any failure, so it is disconnected before
             // the error is reported.
             ResultCode ret = Connect();
-            if (ret != ResultCode.SUCCESS) {
+            if (ret != ResultCode.OK) {
                 ctrlManager.Disconnect();
 
                 // Cancel covers both a declined password dialog and a refusal to abort running
                 // tasks; neither shows an error box.
-                if (ret == ResultCode.ERR_CANCEL) {
+                if (ret == ResultCode.Cancel) {
                     return false;
                 }
 
@@ -64,7 +64,7 @@ namespace CtrlSetup {
                 // Timeouts and host errors keep only the plain error text; the extra hint is added
                 // only for failures after the host was reached, and its wording depends on whether
                 // a password was asked for.
-                if ((ret != ResultCode.ERR_CONNECT_TIMEOUT) && (ret != ResultCode.ERR_CONNECT_HOST)) {
+                if ((ret != ResultCode.E_ReceiveTimeout) && (ret != ResultCode.E_Connect)) {
                     if (ctrlManager.PasswordReq) {
                         message += "\n\n";
                         message += Properties.Resources.MsgConnectionErrorWithPassword;
@@ -166,13 +166,13 @@ namespace CtrlSetup {
             ResultCode ret = ctrlManager.Connect(addr, port, timeout, "");
 
             switch (ret) {
-            case ResultCode.ERR_NEED_PASSWORD:
+            case ResultCode.E_PasswordRequired:
                 {
                     Cursor bkCursor = Cursor.Current;
                     FormPasswordInput dlg = new FormPasswordInput();
                     DialogResult dlgret = dlg.ShowDialog(parentForm);
                     if (dlgret != DialogResult.OK) {
-                        return ResultCode.ERR_CANCEL;
+                        return ResultCode.Cancel;
                     }
 
                     string password = dlg.Password;
@@ -181,23 +181,23 @@ namespace CtrlSetup {
                     Cursor.Current = bkCursor;   // ダイアログ表示で戻るので...
 
                     ret = ctrlManager.Connect(addr, port, timeout, password);
-                    if (ret != ResultCode.SUCCESS) {
+                    if (ret != ResultCode.OK) {
                         // エラー時
                         return ret;
                     }
                     // After a successful password login the same task check and setup as a direct
                     // connection follow.
-                    goto case ResultCode.SUCCESS;
+                    goto case ResultCode.OK;
                 }
 
-            case ResultCode.SUCCESS:
+            case ResultCode.OK:
                 {
                     // 実行中のタスクがあったらアボート
                     uint taskCount = 0;
                     // Running tasks are checked before switching to program mode, so the user can
                     // decline before anything on the controller changes.
-                    ret = ctrlManager.GetRunningTaskCount(ref taskCount);
-                    if (ret != ResultCode.SUCCESS) {
+                    ret = ctrlManager.GetRunningTaskCount(out taskCount);
+                    if (ret != ResultCode.OK) {
                         return ret;
                     }
                     if (taskCount > 0) {
@@ -210,7 +210,7 @@ namespace CtrlSetup {
                         if (dlgRet == DialogResult.Yes) {
                             // アボートする
                             ret = ctrlManager.AbortAllTaskAndWait(30000);
-                            if (ret != ResultCode.SUCCESS) {
+                            if (ret != ResultCode.OK) {
                                 return ret;
                             }
                         }
@@ -218,26 +218,26 @@ namespace CtrlSetup {
                             // 装置一覧ウインドウに戻る
                             ctrlManager.ChangeToMonitorMode();
                             ctrlManager.NotifyDisconnect();
-                            return ResultCode.ERR_CANCEL;
+                            return ResultCode.Cancel;
                         }
                     }
 
                     // プログラムモードに切替
                     ret = ctrlManager.ChangeToProgramMode();
-                    if (ret != ResultCode.SUCCESS) {
+                    if (ret != ResultCode.OK) {
                         return ret;
                     }
 
                     // コントローラの時刻を同期
                     ret = ctrlManager.SetCurrentTime();
-                    if (ret != ResultCode.SUCCESS) {
+                    if (ret != ResultCode.OK) {
                         return ret;
                     }
 
                     // コントローラのモデル名を取得
                     HWINFO modelName = default(HWINFO);
-                    ret = ctrlManager.GetControllerType(ref modelName);
-                    if (ret != ResultCode.SUCCESS) {
+                    ret = ctrlManager.GetControllerType(out modelName);
+                    if (ret != ResultCode.OK) {
                         return ret;
                     }
                     parentForm.ControllerType = modelName;
@@ -245,12 +245,12 @@ namespace CtrlSetup {
                     // コントローラのバージョンを取得
                     ushort[] ver;
                     ret = ctrlManager.GetControllerVersion(out ver);
-                    if (ret != ResultCode.SUCCESS) {
+                    if (ret != ResultCode.OK) {
                         return ret;
                     }
                     parentForm.CurVersion = ver;
 
-                    return ResultCode.SUCCESS;
+                    return ResultCode.OK;
                 }
             }
 

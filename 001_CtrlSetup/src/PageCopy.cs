@@ -166,12 +166,12 @@ namespace CtrlSetup {
         private void ExecInstall() {
             // Runs on a worker task. The first failing step stores its code in rcExecInstall, sets
             // InstallationFailed and stops, so the steps after it never run.
-            rcExecInstall = ResultCode.SUCCESS;
+            rcExecInstall = ResultCode.OK;
 
             // コピー中
             UpdateProgress(CopyStep.Copying);
             rcExecInstall = ProcCopying();
-            if (rcExecInstall != ResultCode.SUCCESS) {
+            if (rcExecInstall != ResultCode.OK) {
                 parentForm.InstallationFailed = true;
                 parentForm.UpdateDisp();
                 return;
@@ -182,7 +182,7 @@ namespace CtrlSetup {
             // Install processes the files sent by ProcCopying, so it must follow a successful
             // copy.
             rcExecInstall = ctrlManager.Install(parentForm.InstallType);
-            if (rcExecInstall != ResultCode.SUCCESS) {
+            if (rcExecInstall != ResultCode.OK) {
                 parentForm.InstallationFailed = true;
                 parentForm.UpdateDisp();
                 return;
@@ -192,7 +192,7 @@ namespace CtrlSetup {
             if (parentForm.CopyStepTarget[(int)CopyStep.ControllerName]) {
                 UpdateProgress(CopyStep.ControllerName);
                 rcExecInstall = ctrlManager.SetControllerName(parentForm.NewCtrlName);
-                if (rcExecInstall != ResultCode.SUCCESS) {
+                if (rcExecInstall != ResultCode.OK) {
                     parentForm.InstallationFailed = true;
                     parentForm.UpdateDisp();
                     return;
@@ -203,7 +203,7 @@ namespace CtrlSetup {
             if (parentForm.CopyStepTarget[(int)CopyStep.SerialNo]) {
                 UpdateProgress(CopyStep.SerialNo);
                 rcExecInstall = ctrlManager.SetSerialNo(parentForm.NewSerialNo);
-                if (rcExecInstall != ResultCode.SUCCESS) {
+                if (rcExecInstall != ResultCode.OK) {
                     parentForm.InstallationFailed = true;
                     parentForm.UpdateDisp();
                     return;
@@ -214,7 +214,7 @@ namespace CtrlSetup {
             if (parentForm.CopyStepTarget[(int)CopyStep.MacAddress]) {
                 UpdateProgress(CopyStep.MacAddress);
                 rcExecInstall = ctrlManager.SetMacAddress(parentForm.NewMacAddress);
-                if (rcExecInstall != ResultCode.SUCCESS) {
+                if (rcExecInstall != ResultCode.OK) {
                     parentForm.InstallationFailed = true;
                     parentForm.UpdateDisp();
                     return;
@@ -225,7 +225,7 @@ namespace CtrlSetup {
             if (parentForm.CopyStepTarget[(int)CopyStep.HardwareType]) {
                 UpdateProgress(CopyStep.HardwareType);
                 rcExecInstall = ctrlManager.SetHardwareType(parentForm.NewHardwareType);
-                if (rcExecInstall != ResultCode.SUCCESS) {
+                if (rcExecInstall != ResultCode.OK) {
                     parentForm.InstallationFailed = true;
                     parentForm.UpdateDisp();
                     return;
@@ -236,7 +236,7 @@ namespace CtrlSetup {
             if (parentForm.CopyStepTarget[(int)CopyStep.PasswordDissable]) {
                 UpdateProgress(CopyStep.PasswordDissable);
                 rcExecInstall = ProcPasswordDissable();
-                if (rcExecInstall != ResultCode.SUCCESS) {
+                if (rcExecInstall != ResultCode.OK) {
                     parentForm.InstallationFailed = true;
                     parentForm.UpdateDisp();
                     return;
@@ -248,7 +248,7 @@ namespace CtrlSetup {
             // The controller restarts only after all settings are applied. A restart failure stops
             // the install before completion.
             rcExecInstall = ResetController();
-            if (rcExecInstall != ResultCode.SUCCESS) {
+            if (rcExecInstall != ResultCode.OK) {
                 parentForm.InstallationFailed = true;
                 parentForm.UpdateDisp();
                 return;
@@ -259,7 +259,7 @@ namespace CtrlSetup {
 
             // 実行中のタスクがあったらアボート
             rcExecInstall = ctrlManager.AbortAllTaskAndWait(30000);
-            if (rcExecInstall != ResultCode.SUCCESS) {
+            if (rcExecInstall != ResultCode.OK) {
                 parentForm.InstallationFailed = true;
                 parentForm.UpdateDisp();
                 return;
@@ -267,7 +267,7 @@ namespace CtrlSetup {
 
             // プログラムモードに切替
             rcExecInstall = ctrlManager.ChangeToProgramMode();
-            if (rcExecInstall != ResultCode.SUCCESS) {
+            if (rcExecInstall != ResultCode.OK) {
                 parentForm.InstallationFailed = true;
                 parentForm.UpdateDisp();
                 return;
@@ -275,7 +275,7 @@ namespace CtrlSetup {
 
             // コントローラの時刻を同期
             rcExecInstall = ctrlManager.SetCurrentTime();
-            if (rcExecInstall != ResultCode.SUCCESS) {
+            if (rcExecInstall != ResultCode.OK) {
                 parentForm.InstallationFailed = true;
                 parentForm.UpdateDisp();
                 return;
@@ -294,7 +294,7 @@ namespace CtrlSetup {
             // An import session is opened first. Each unpacked file is sent to /ramdisk in order,
             // and the session is closed with CompleteFileTransport.
             ResultCode ret = ctrlManager.StartFileImport();
-            if (ret != ResultCode.SUCCESS) {
+            if (ret != ResultCode.OK) {
                 return ret;
             }
 
@@ -302,7 +302,7 @@ namespace CtrlSetup {
             foreach (string file in parentForm.FWDataFile.UnpackedFiles) {
                 string fn = file;
                 ret = ctrlManager.SendFile(fn, "/ramdisk");
-                if (ret != ResultCode.SUCCESS) {
+                if (ret != ResultCode.OK) {
                     // If any file fails, the transfer is aborted so the controller does not keep a
                     // partial import open.
                     ctrlManager.AbortFileTransportt();
@@ -312,11 +312,11 @@ namespace CtrlSetup {
 
             // すべてのファイル転送を完了
             ret = ctrlManager.CompleteFileTransport();
-            if (ret != ResultCode.SUCCESS) {
+            if (ret != ResultCode.OK) {
                 return ret;
             }
 
-            return ResultCode.SUCCESS;
+            return ResultCode.OK;
         }
 
         /// <summary>
@@ -328,13 +328,13 @@ namespace CtrlSetup {
             bool newAuthEnable = parentForm.NewAuthEnable;
             // The setting is read back after it is written, so a mismatch can be logged.
             rc = ctrlManager.SetPasswordEnabled(ref newAuthEnable);
-            if (rc != ResultCode.SUCCESS) {
+            if (rc != ResultCode.OK) {
                 return rc;
             }
 
             bool curAuthEnable;
             rc = ctrlManager.GetPasswordEnabled(out curAuthEnable);
-            if (rc != ResultCode.SUCCESS) {
+            if (rc != ResultCode.OK) {
                 return rc;
             }
             if (curAuthEnable != parentForm.NewAuthEnable) {
@@ -342,7 +342,7 @@ namespace CtrlSetup {
                 return rc;
             }
 
-            return ResultCode.SUCCESS;
+            return ResultCode.OK;
         }
 
         /// <summary>
@@ -364,14 +364,14 @@ namespace CtrlSetup {
 
             // リセット
             ret = ctrlManager.ResetController(true);
-            if (ret != ResultCode.SUCCESS) {
+            if (ret != ResultCode.OK) {
                 return ret;
             }
 
             // リセット直後は切断しても大丈夫
             Thread.Sleep(1000);
             ret = ctrlManager.Disconnect();
-            if (ret != ResultCode.SUCCESS) {
+            if (ret != ResultCode.OK) {
                 return ret;
             }
 
@@ -387,10 +387,10 @@ namespace CtrlSetup {
                 ctrlManager.Port,
                 120000,
                 "");
-            if (ret != ResultCode.SUCCESS) {
+            if (ret != ResultCode.OK) {
                 return ret;
             }
-            return ResultCode.SUCCESS;
+            return ResultCode.OK;
         }
     }
 }

@@ -109,7 +109,7 @@ namespace CtrlSetup {
                 // Runs on a worker task. Any read failure marks the install as failed and the
                 // version is not compared.
                 ResultCode ret = GetControllerInfo();
-                if (ret != ResultCode.SUCCESS) {
+                if (ret != ResultCode.OK) {
                     // コントローラとの通信エラー
                     parentForm.InstallationFailed = true;
                     string text = CommonFunc.GetErrorMessage(ret);
@@ -145,7 +145,7 @@ namespace CtrlSetup {
             {
                 ushort[] ver;
                 ret = ctrlManager.GetControllerVersion(out ver);
-                if (ret != ResultCode.SUCCESS) {
+                if (ret != ResultCode.OK) {
                     return ret;
                 }
                 // CurVersion is overwritten here. The version check in the caller therefore
@@ -157,7 +157,7 @@ namespace CtrlSetup {
             {
                 string ctrlName;
                 ret = ctrlManager.GetControllerName(out ctrlName);
-                if (ret != ResultCode.SUCCESS) {
+                if (ret != ResultCode.OK) {
                     return ret;
                 }
                 parentForm.CurCtrlName = ctrlName;
@@ -167,7 +167,7 @@ namespace CtrlSetup {
             {
                 string serialNo;
                 ret = ctrlManager.GetSerialNo(out serialNo);
-                if (ret != ResultCode.SUCCESS) {
+                if (ret != ResultCode.OK) {
                     return ret;
                 }
                 parentForm.CurSerialNo = serialNo;
@@ -177,7 +177,7 @@ namespace CtrlSetup {
             {
                 System.Net.NetworkInformation.PhysicalAddress macAddress;
                 ret = ctrlManager.GetMacAddress(out macAddress);
-                if (ret != ResultCode.SUCCESS) {
+                if (ret != ResultCode.OK) {
                     return ret;
                 }
                 parentForm.CurMacAddress = macAddress;
@@ -188,7 +188,7 @@ namespace CtrlSetup {
                 System.Net.IPAddress ipAddress;
                 System.Net.IPAddress subnetMask;
                 ret = ctrlManager.GetIpAddress(out ipAddress, out subnetMask);
-                if (ret != ResultCode.SUCCESS) {
+                if (ret != ResultCode.OK) {
                     return ret;
                 }
                 parentForm.CurIpAddress = ipAddress;
@@ -199,13 +199,13 @@ namespace CtrlSetup {
             {
                 byte[] hardwareType;
                 ret = ctrlManager.GetHardwareType(out hardwareType);
-                if (ret != ResultCode.SUCCESS) {
+                if (ret != ResultCode.OK) {
                     return ret;
                 }
                 parentForm.CurHardwareType = hardwareType;
             }
 
-            return ResultCode.SUCCESS;
+            return ResultCode.OK;
         }
 
     }

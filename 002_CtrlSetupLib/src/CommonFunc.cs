@@ -472,6 +472,20 @@ namespace CtrlSetupLib
         }
 
         /// <summary>
+        /// 送信ファイル情報（WBP_FILE_INFO）の生成
+        /// </summary>
+        /// <param name="file">ファイルパス</param>
+        /// <param name="dstPath">コントローラ上のパス</param>
+        /// <param name="info">生成するオブジェクト</param>
+        /// <returns>OK</returns>
+        public static ResultCode CreateFileInfo(in string file, in string dstPath, out WBP_FILE_INFO info)
+        {
+            info = new WBP_FILE_INFO();
+            info.cPath = dstPath;
+            return CreateSpelFileInfo(in file, out info.info);
+        }
+
+        /// <summary>
         /// ファイルのチェックサムを計算する
         /// </summary>
         /// <param name="filePath">ファイルパス</param>
