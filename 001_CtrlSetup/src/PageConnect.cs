@@ -147,11 +147,11 @@ namespace CtrlSetup {
         private ResultCode Connect() {
             IPAddress addr;
             int port;
-            // USB uses a fixed address and port; only Ethernet uses the address the user typed.
+            // USB uses the /RMS address and /RNDISPort port when given, else the fixed RNDIS ones.
             if (parentForm.ConnectType == ConnectionType.USB) {
                 // USB-RNDIS
-                addr = ControllerAddress.AddrRNDIS;
-                port = ControllerAddress.PortRNDIS;
+                addr = parentForm.RMSIPAddress ?? ControllerAddress.AddrRNDIS;
+                port = parentForm.PortRNDIS;
             }
             else {
                 // Ethernet

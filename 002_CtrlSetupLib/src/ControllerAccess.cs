@@ -352,6 +352,9 @@ namespace CtrlSetupLib
                         // ネットワークが切断されたとき
                         OnDiscoccect();
                         break;
+                    case SocketError.Interrupted:
+                        // Mono ends the pending receive this way when Disconnect closes the socket.
+                        break;
                     default:
                         // Other socket errors are rethrown on the pool thread, where nothing shown
                         // catches them.

@@ -1,0 +1,484 @@
+// Stand-in for the controller device: not the real firmware. It answers the wizard's and the
+// library's requests over the WBMsg framing of ControllerAccess, from state set on its command line,
+// so that CtrlSetup can be run and tested on this machine. It holds no upgrade licence.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using CtrlSetupLib;
+
+namespace ControllerStandIn
+{
+    public class StandIn
+    {
+        #region 状態
+
+        public string Version = "1.0.0.0";
+        public string Name = "RC1";
+        public string Serial = "SN0001";
+        public byte[] Mac = { 0x00, 0x11, 0x22, 0x33, 0x44, 0x55 };
+        public IPAddress Ip = IPAddress.Parse("192.168.0.1");
+        public IPAddress Mask = IPAddress.Parse("255.255.255.0");
+        public uint Mib = 1;
+        public uint Db = 2;
+        public byte[] HardwareType = { 1, 0, 0, 0 };
+        public uint Tasks = 0;
+        public bool PassEnabled = false;
+        public bool PassExists = false;
+        public string Password = "";
+        public int MnpNum = 1;
+        public int Port = ControllerAddress.PortVirtual;
+        public string Folder;
+
+        /// <summary>Requests that change nothing but are acknowledged (MtSetup, Cleanup, SaveMPD, ClearProject, ...).</summary>
+        public List<string> Records = new List<string>();
+        public int Restarts = 0;
+
+        // 再起動で反映する設定
+        private string newName, newSerial;
+        private byte[] newMac, newHardwareType;
+
+        private List<string> received = new List<string>();
+        private TcpListener listener;
+        private Socket client;
+        private bool authenticated;
+        private byte passCode = 0x5A;
+        private FileStream putFile, getFile;
+        private WBP_FILE_INFO putInfo;
+
+        #endregion
+
+        public StandIn(string[] args)
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "ControllerStandIn_" + Guid.NewGuid().ToString("N"));
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                string v = args[i + 1];
+                switch (args[i])
+                {
+                    case "--port": Port = int.Parse(v); break;
+                    case "--version": Version = v; break;
+                    case "--name": Name = v; break;
+                    case "--serial": Serial = v; break;
+                    case "--mac": Mac = CommonFunc.MacAddressFromString(v).GetAddressBytes(); break;
+                    case "--ip": Ip = IPAddress.Parse(v); break;
+                    case "--mask": Mask = IPAddress.Parse(v); break;
+                    case "--mib": Mib = uint.Parse(v); break;
+                    case "--db": Db = uint.Parse(v); break;
+                    case "--hwtype": HardwareType = v.Split(',').Select(byte.Parse).ToArray(); break;
+                    case "--tasks": Tasks = uint.Parse(v); break;
+                    case "--passena": PassEnabled = v == "1"; break;
+                    case "--passexist": PassExists = v == "1"; break;
+                    case "--password": Password = v; break;
+                    case "--mnp": MnpNum = int.Parse(v); break;
+                    case "--folder": Folder = v; break;
+                    default: throw new ArgumentException("unknown option " + args[i]);
+                }
+            }
+            Directory.CreateDirectory(Folder);
+        }
+
+        public static void Main(string[] args)
+        {
+            var standIn = new StandIn(args);
+            standIn.Start();
+            Console.WriteLine("Controller stand-in on 127.0.0.1:{0}, folder {1}", standIn.Port, standIn.Folder);
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        /// <summary>127.0.0.1 で待ち受けを始める（一度に1クライアント）</summary>
+        public void Start()
+        {
+            listener = new TcpListener(IPAddress.Loopback, Port);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            new Thread(AcceptLoop) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            listener.Stop();
+            client?.Close();
+        }
+
+        private void AcceptLoop()
+        {
+            while (true)
+            {
+                try
+                {
+                    client = listener.AcceptSocket();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                try
+                {
+                    Serve();
+                }
+                catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException)
+                {
+                }
+                client.Close();
+                putFile?.Dispose();
+                getFile?.Dispose();
+                putFile = getFile = null;
+            }
+        }
+
+        #region 送受信
+
+        private void Send(uint msgNum, uint wParam = 0, byte[] lParam = null)
+        {
+            byte[] lp = lParam ?? new byte[4];
+            if (lp.Length < 4)
+                Array.Resize(ref lp, 4);
+            var msg = new WBMsg() { msgNum = msgNum, wParam = wParam, sizeLP = (lParam == null) ? 0u : (uint)lp.Length };
+            byte[] frame = ToBytes(msg);
+            Array.Resize(ref frame, frame.Length + lp.Length);
+            Array.Copy(lp, 0, frame, frame.Length - lp.Length, lp.Length);
+            client.Send(frame);
+        }
+
+        private void SendString(uint msgNum, string str, uint wParam = 0)
+        {
+            Send(msgNum, wParam, Encoding.ASCII.GetBytes(str + "\0"));
+        }
+
+        private void Ack() => Send(101);
+
+        private void Fail(uint msgNum, uint code = 1) => Send(102, code, BitConverter.GetBytes(msgNum));
+
+        private static byte[] ReadExactly(NetworkStream stream, int size)
+        {
+            byte[] buf = new byte[size];
+            for (int n = 0; n < size;)
+            {
+                int r = stream.Read(buf, n, size - n);
+                if (r == 0)
+                    throw new IOException("closed");
+                n += r;
+            }
+            return buf;
+        }
+
+        public static byte[] ToBytes<T>(T value)
+        {
+            int size = Marshal.SizeOf(typeof(T));
+            byte[] data = new byte[size];
+            IntPtr ptr = Marshal.AllocHGlobal(size);
+            Marshal.StructureToPtr(value, ptr, false);
+            Marshal.Copy(ptr, data, 0, size);
+            Marshal.FreeHGlobal(ptr);
+            return data;
+        }
+
+        public static T FromBytes<T>(byte[] data)
+        {
+            IntPtr ptr = Marshal.AllocHGlobal(data.Length);
+            Marshal.Copy(data, 0, ptr, data.Length);
+            T value = (T)Marshal.PtrToStructure(ptr, typeof(T));
+            Marshal.FreeHGlobal(ptr);
+            return value;
+        }
+
+        #endregion
+
+        private void Serve()
+        {
+            var stream = new NetworkStream(client);
+            authenticated = (Password == "");
+            received.Clear();
+
+            // 接続パスワードがあるときはコード付きの 50 を先に送る
+            if (!authenticated)
+                Send(50, (uint)passCode << 16);
+            Send(15, 2);
+
+            int headSize = Marshal.SizeOf(typeof(WBMsg));
+            while (true)
+            {
+                WBMsg msg = FromBytes<WBMsg>(ReadExactly(stream, headSize));
+                byte[] lp = ReadExactly(stream, (int)Math.Max(msg.sizeLP, 4u));
+                if (!Handle(msg, lp))
+                    return;
+            }
+        }
+
+        /// <summary>要求に応答する。false で接続を切る。</summary>
+        private bool Handle(WBMsg msg, byte[] lp)
+        {
+            uint wp = msg.wParam;
+            ushort lo = (ushort)wp, hi = (ushort)(wp >> 16);
+            string str = CommonFunc.lParamArrayToString(lp);
+
+            switch (msg.msgNum)
+            {
+                case 15:
+                case 16:
+                    return true;
+                case 50:
+                    byte[] pw = lp.Take(hi).Select(b => (byte)(b ^ passCode)).ToArray();
+                    authenticated = Encoding.ASCII.GetString(pw) == Password;
+                    Console.WriteLine(authenticated ? "password accepted" : "password refused");
+                    return true;
+            }
+
+            if (!authenticated)
+            {
+                Fail(msg.msgNum);
+                return true;
+            }
+
+            switch (msg.msgNum)
+            {
+                case 168:   // コンソール種別
+                    if (wp == CommonFunc.MakeUInt32(4, 3))
+                    {
+                        Send(750);
+                    }
+                    else if (lo != 0)
+                        Ack();
+                    break;
+                case 409:   // プログラムモード
+                    Ack();
+                    break;
+                case 127:   // 時刻
+                    Records.Add("SetDate");
+                    Ack();
+                    break;
+                case 580:   // 実行中タスク数
+                    Send(581, Tasks);
+                    break;
+                case 405:   // アボート
+                    Tasks = 0;
+                    Ack();
+                    break;
+                case 177:
+                    Send(178, 0, ToBytes(new HWINFO() { MibID = Mib, DbID = Db }));
+                    break;
+                case 7053:
+                    Send(7054, 0, HardwareType);
+                    break;
+                case 7055:
+                    newHardwareType = lp;
+                    Ack();
+                    break;
+                case 112:
+                    SendString(113, Version);
+                    break;
+                case 115:
+                    SendString(116, Name);
+                    break;
+                case 114:
+                    newName = str;
+                    Ack();
+                    break;
+                case 120:
+                    SendString(121, Serial);
+                    break;
+                case 119:
+                    newSerial = str;
+                    Ack();
+                    break;
+                case 171:
+                    Send(172, (uint)((Mac[0] << 24) + (Mac[1] << 16) + (Mac[2] << 8) + Mac[3]), BitConverter.GetBytes((uint)((Mac[4] << 24) + (Mac[5] << 16))));
+                    break;
+                case 7003:
+                    uint l = BitConverter.ToUInt32(lp, 0);
+                    newMac = new byte[] { (byte)(wp >> 24), (byte)(wp >> 16), (byte)(wp >> 8), (byte)wp, (byte)(l >> 24), (byte)(l >> 16) };
+                    Ack();
+                    break;
+                case 123:
+                    Send(124, 0, ToBytes(new WBP_ADDR_INFO()
+                    {
+                        dwAddress = BitConverter.ToUInt32(Ip.GetAddressBytes(), 0),
+                        dwMask = BitConverter.ToUInt32(Mask.GetAddressBytes(), 0)
+                    }));
+                    break;
+                case 7060:  // アップグレードライセンス：持っていない
+                    Fail(7060);
+                    break;
+                case 712:
+                    IpCommand(str);
+                    break;
+                case 131:
+                    SendString(132, Password);
+                    break;
+                case 147:
+                    Send(148, PassExists ? 1u : 0u);
+                    break;
+                case 407:   // リセット：設定を反映して切断する
+                    Ack();
+                    Restart();
+                    return false;
+                case 151:   // ファイル転送の開始・終了
+                    Send(152);
+                    break;
+                case 20:
+                    PutFileStart(FromBytes<WBP_FILE_INFO>(lp));
+                    break;
+                case 21:
+                    putFile?.Write(lp, 0, lo);
+                    Send(22, wp);
+                    break;
+                case 23:
+                    PutFileEnd(wp != 0);
+                    break;
+                case 30:
+                    Install();
+                    break;
+                case 24:
+                    GetFileStart(str);
+                    break;
+                case 26:
+                    byte[] data = new byte[lo];
+                    int n = getFile.Read(data, 0, lo);
+                    Array.Resize(ref data, n);
+                    Send(27, wp, data);
+                    break;
+                case 28:
+                    getFile?.Dispose();
+                    getFile = null;
+                    Ack();
+                    break;
+                case 125:   // バックアップ：フォルダとファイル名
+                    if (wp == 1)
+                    {
+                        var names = new[] { Folder }.Concat(Directory.GetFiles(Folder, "*", SearchOption.AllDirectories)
+                            .Select(f => f.Substring(Folder.Length).Replace('\\', '/')));
+                        SendString(126, string.Join("\0", names));
+                    }
+                    else
+                        Send(126);
+                    break;
+                case 247:
+                case 7058:
+                case 216:
+                case 366:
+                    Records.Add(string.Format("{0} {1} {2}", msg.msgNum, wp, str).Trim());
+                    Ack();
+                    break;
+                case 251:
+                    Send(252, (uint)MnpNum);
+                    break;
+                default:
+                    Fail(msg.msgNum);
+                    break;
+            }
+            return true;
+        }
+
+        private string LocalPath(string path)
+        {
+            return Path.Combine(Folder, path.Replace('\\', '/').TrimStart('/'));
+        }
+
+        private void PutFileStart(WBP_FILE_INFO info)
+        {
+            putInfo = info;
+            string path = LocalPath(info.cPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            putFile = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
+            Ack();
+        }
+
+        private void PutFileEnd(bool error)
+        {
+            FileStream fs = putFile;
+            putFile = null;
+            if (fs == null)
+            {
+                Fail(23);
+                return;
+            }
+            ushort sum;
+            CommonFunc.CulcCheckSum(in fs, out sum);
+            bool ok = !error && fs.Length == putInfo.info.dwFileSize && sum == putInfo.info.wCheckSum;
+            fs.Dispose();
+            if (!ok)
+            {
+                Console.WriteLine("file refused: " + putInfo.cPath);
+                File.Delete(fs.Name);
+                Fail(23);
+                return;
+            }
+            received.Add(putInfo.cPath);
+            Ack();
+        }
+
+        private void Install()
+        {
+            string version = received.FirstOrDefault(p => Path.GetFileName(p.Replace('\\', '/')) == "version");
+            if (version != null)
+            {
+                string text = File.ReadAllText(LocalPath(version)).Trim();
+                if (CommonFunc.VerifyVersionFormat(text))
+                    Version = text;
+            }
+            Records.Add("Install " + received.Count);
+            Send(31, received.Count == 0 ? 1u : 0u);
+        }
+
+        private void GetFileStart(string path)
+        {
+            string local = LocalPath(path);
+            WBP_FILE_INFO info;
+            if (CommonFunc.CreateFileInfo(local, path, out info) != ResultCode.OK)
+            {
+                Fail(24);
+                return;
+            }
+            getFile = new FileStream(local, FileMode.Open, FileAccess.Read);
+            Send(25, 0, ToBytes(info));
+        }
+
+        private void IpCommand(string cmd)
+        {
+            string[] items = cmd.Split(' ');
+            var prints = new List<string>();
+            int err = 0;
+            if (cmd == IP_CMD.GET_PW_ENABLE)
+                prints.Add(PassEnabled ? "1" : "0");
+            else if (items[0] == IP_CMD.SET_PW_ENABLE && items.Length == 2 && (items[1] == "0" || items[1] == "1"))
+                PassEnabled = items[1] == "1";
+            else if (cmd == IP_CMD.SYS_CONFIG)
+            {
+                prints.Add("Controller Name : " + Name);
+                prints.Add("Serial No. : " + Serial);
+                prints.Add("Version : " + Version);
+                prints.Add("IP Address : " + Ip);
+                prints.Add("Mechanisms : " + MnpNum);
+            }
+            else if (cmd == IP_CMD.CLR_HOUR_ALL)
+            {
+                Records.Add("ClrHour");
+                prints.Add("Operating hours cleared.");
+            }
+            else
+                err = 2;
+
+            foreach (string p in prints)
+                SendString(755, p);
+            Send(753, 0, ToBytes(new ERRHIST() { errcode = err }));
+        }
+
+        private void Restart()
+        {
+            Name = newName ?? Name;
+            Serial = newSerial ?? Serial;
+            Mac = newMac ?? Mac;
+            HardwareType = newHardwareType ?? HardwareType;
+            newName = newSerial = null;
+            newMac = newHardwareType = null;
+            Restarts++;
+            Console.WriteLine("restart");
+        }
+    }
+}
