@@ -8,6 +8,8 @@ namespace CtrlSetup.Tests
 {
     public class ConnectTests
     {
+        public ConnectTests() => Packages.Clear();
+
         private const string NoPackage = "The firmware data file for this controller was not found.";
 
         internal static StandIn Controller(params string[] args)
@@ -89,7 +91,7 @@ namespace CtrlSetup.Tests
             using (var w = ConnectPage(ctrl))
             {
                 w.Check("radioConnectionEthernet");
-                foreach (var (text, ok) in new[] { ("8.8.8.8", false), ("192.168.0.300", false), ("192.168.0", false), ("10.1.2.3", true) })
+                foreach (var (text, ok) in new[] { ("203.0.113.10", false), ("192.168.0.300", false), ("192.168.0", false), ("10.1.2.3", true) })
                 {
                     w.Ui(() => w.Find("textBoxIpAddress").Text = text);
                     Assert.Equal(ok, w.Ui(() => w.Find("buttonNext").Enabled));

@@ -39,7 +39,9 @@ namespace CtrlSetup.Tests
                 T value = get();
                 if (value != null && !value.Equals(false))
                     return value;
-                Assert.True(Environment.TickCount - start < timeout, "timed out waiting");
+                if (Environment.TickCount - start > timeout)
+                    Assert.Fail("timed out waiting; open boxes: " + string.Join(" | ", Application.OpenForms.Cast<Form>()
+                        .Where(f => f.GetType().Name == "MessageBoxForm").Select(f => f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f))));
                 Thread.Sleep(50);
             }
         }
@@ -58,13 +60,13 @@ namespace CtrlSetup.Tests
         public void Check(string name) => Form.BeginInvoke(new Action(() => ((RadioButton)Find(name)).Checked = true));
 
         /// <summary>Waits for a message box, answers it with the named button and returns its text.</summary>
-        public static string Answer(string button, int timeout = 60000)
+        public static string Answer(string button, int timeout = 30000)
         {
             Form box = WaitFor(() => Application.OpenForms.Cast<Form>()
                 .FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.IsHandleCreated && f.Visible), timeout);
             string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
             box.Invoke(new Action(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
-            WaitFor(() => !Application.OpenForms.Cast<Form>().Contains(box));
+            WaitModalEnd(box);
             return text;
         }
 
@@ -73,15 +75,34 @@ namespace CtrlSetup.Tests
         {
             T dlg = WaitFor(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible));
             dlg.Invoke(new Action(() => action(dlg)));
+            WaitModalEnd(dlg);
         }
 
+        /// <summary>
+        /// Waits until the dialog's modal loop has ended: a close that this loop took in would end it
+        /// instead of the wizard's own loop, and the wizard would never return from Application.Run.
+        /// </summary>
+        private static void WaitModalEnd(Form dlg)
+        {
+            FieldInfo modal = typeof(Form).GetField("is_modal", BindingFlags.NonPublic | BindingFlags.Instance);
+            WaitFor(() => !(bool)modal.GetValue(dlg));
+        }
+
+        /// <summary>Closes the wizard, and first any box that a failed test left open.</summary>
         public void Dispose()
         {
-            if (thread.IsAlive)
+            for (int i = 0; i < 60 && thread.IsAlive; i++)
             {
-                Form.BeginInvoke(new Action(() => Form.Close()));
-                thread.Join(30000);
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (f != Form && f.IsHandleCreated && f.Visible)
+                        f.BeginInvoke(new Action(() => f.Close()));
+                }
+                if (i % 10 == 0 && !Form.IsDisposed)
+                    Form.BeginInvoke(new Action(() => Form.Close()));
+                thread.Join(500);
             }
+
         }
     }
 }

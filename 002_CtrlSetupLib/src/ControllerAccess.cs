@@ -98,7 +98,7 @@ namespace CtrlSetupLib
 
                 // 非同期受信
                 _socket.BeginReceive(_recvBuff, 0, _recvBuff.Length,
-                            SocketFlags.None, new AsyncCallback(Receive_Callback), this);
+                            SocketFlags.None, new AsyncCallback(Receive_Callback), _socket);
 
             }
             catch(Exception)
@@ -304,13 +304,15 @@ namespace CtrlSetupLib
         private void Receive_Callback(IAsyncResult result)
         {
             // Runs on a pool thread; once Disconnect has run, the callback ends without re-arming.
-            if ((_socket == null) || (!_socket.Connected))
+            // A receive of an earlier connection ends here too, so it never acts on the current socket.
+            Socket socket = (Socket)result.AsyncState;
+            if ((_socket != socket) || (!socket.Connected))
             {
                 return;
             }
             try
             {
-                int n = _socket.EndReceive(result);
+                int n = socket.EndReceive(result);
                 // A read of zero means the peer closed; no disconnect callback fires then, but
                 // receiving is re-armed.
                 if(n > 0) 
@@ -329,8 +331,8 @@ namespace CtrlSetupLib
                 }
 
                 // 継続して受信する
-                _socket.BeginReceive(_recvBuff, 0, _recvBuff.Length, SocketFlags.None,
-                    new AsyncCallback(Receive_Callback), this);
+                socket.BeginReceive(_recvBuff, 0, _recvBuff.Length, SocketFlags.None,
+                    new AsyncCallback(Receive_Callback), socket);
             }
             catch (ObjectDisposedException)
             {

@@ -112,7 +112,7 @@ namespace CtrlSetupLib
                     uint fileDataOffset = (uint)(
                         offset +
                         Marshal.SizeOf(typeof(WBPACK_INFO)) +
-                        (Marshal.SizeOf(typeof(WBP_FILE_INFO)) * files.Length));
+                        (Marshal.SizeOf(typeof(WBPACK_FILE_INFO)) * files.Length));
                     foreach (string f in files)
                     {
                         PackedFileInfo fInfo = new PackedFileInfo();
@@ -232,7 +232,7 @@ namespace CtrlSetupLib
                     }
 
                     //ファイルデータの解凍
-                    string dstRoot = Path.GetFullPath(dstFolder + "\\").TrimEnd('\\') + "\\";
+                    string dstRoot = Path.GetFullPath(dstFolder + "\\").TrimEnd('\\', Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                     foreach (PackedFileInfo fInfo in fInfos)
                     {
                         string dstFile = dstFolder + fInfo.name;
