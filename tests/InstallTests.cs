@@ -60,6 +60,39 @@ namespace CtrlSetup.Tests
         }
 
         [Fact]
+        public void NewMacAddressIsCheckedAndASerialChangeConfirmed()
+        {
+            Packages.Make("Setup.cdp", "1.2.0.0");
+            StandIn ctrl = ConnectTests.Controller();
+            using (Wizard w = InfoPage(ctrl))
+            {
+                WaitInfoRead(w);
+                // The setting buttons are offered for the Setup type only.
+                Assert.False(w.Ui(() => w.Find("buttonInfoSettingMacAddress").Visible || w.Find("buttonInfoSettingSerialNo").Visible));
+
+                Action<string> click = name => w.Form.BeginInvoke(new Action(() => typeof(FormCtrlSetup)
+                    .GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(w.Form, new object[] { null, EventArgs.Empty })));
+                Action<FormInputString, string> enter = (d, text) => { d.Controls.Find("textBoxInput", true)[0].Text = text; d.AcceptButton.PerformClick(); };
+
+                click("buttonInfoSettingMacAddress_Click");
+                Wizard.OnDialog<FormInputString>(d => enter(d, "00-11-22-33-44"));
+                Assert.Equal("The value is invalid.", Wizard.Answer("OK"));
+                Wizard.OnDialog<FormInputString>(d => enter(d, "0A:0B:0C:0D:0E:0F"));
+                Wizard.WaitFor(() => CommonFunc.MacAddressToString(w.Form.NewMacAddress) == "0A-0B-0C-0D-0E-0F");
+
+                click("buttonInfoSettingSerialNo_Click");
+                Wizard.OnDialog<FormInputString>(d => enter(d, "SN0002"));
+                Assert.StartsWith("The serial number has changed", Wizard.Answer("No"));
+                Assert.Equal("SN0001", w.Form.NewSerialNo);
+                Wizard.OnDialog<FormInputString>(d => enter(d, "SN0002"));
+                Wizard.Answer("Yes");
+                Wizard.WaitFor(() => w.Text("labelInfoSerialNoNew") == "SN0002");
+            }
+            ctrl.Stop();
+        }
+
+        [Fact]
         public void UnfitPackagesAreRefusedAndTheWizardGoesBack()
         {
             StandIn ctrl = ConnectTests.Controller();

@@ -70,12 +70,11 @@ namespace CtrlSetup.Tests
             return text;
         }
 
-        /// <summary>Waits for a dialog of the given type and runs an action on its UI thread.</summary>
+        /// <summary>Waits for a dialog of the given type and runs an action on its UI thread, without waiting.</summary>
         public static void OnDialog<T>(Action<T> action) where T : Form
         {
             T dlg = WaitFor(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible));
-            dlg.Invoke(new Action(() => action(dlg)));
-            WaitModalEnd(dlg);
+            dlg.BeginInvoke(new Action(() => action(dlg)));
         }
 
         /// <summary>
