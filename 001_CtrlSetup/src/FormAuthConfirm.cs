@@ -7,7 +7,7 @@ namespace CtrlSetup
     /// <summary>
     /// グローバルアドレス接続時のパスワード認証に関する注意ダイアログ
     /// </summary>
-    public class FormAuthConfirm : Form
+    public class FormAuthConfirm : DialogForm
     {
         public FormAuthConfirm()
         {
@@ -16,15 +16,7 @@ namespace CtrlSetup
             Button buttonOK = new Button() { Name = "buttonOK", Text = "OK", DialogResult = DialogResult.OK, Location = new Point(316, 186) };
             Button buttonCancel = new Button() { Name = "buttonCancel", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(397, 186) };
 
-            Text = MessageDefine.AuthConfirmTitle;
-            ClientSize = new Size(484, 221);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
-            Controls.AddRange(new Control[] { labelMessage1, labelMessage2, buttonOK, buttonCancel });
+            InitDialog(MessageDefine.AuthConfirmTitle, new Size(484, 221), buttonOK, buttonCancel, labelMessage1, labelMessage2);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace CtrlSetup
     /// <summary>
     /// 文字列入力ダイアログ（コントローラ名、シリアルNo.、MACアドレス）
     /// </summary>
-    public class FormInputString : Form
+    public class FormInputString : DialogForm
     {
         /// <summary>
         /// 入力値の検証（null のときは検証しない）
@@ -32,15 +32,7 @@ namespace CtrlSetup
             Button buttonCancel = new Button() { Name = "buttonCancel", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(237, 120) };
             buttonOK.Click += buttonOK_Click;
 
-            Text = title;
-            ClientSize = new Size(324, 155);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
-            Controls.AddRange(new Control[] { labelDescription, textBoxInput, buttonOK, buttonCancel });
+            InitDialog(title, new Size(324, 155), buttonOK, buttonCancel, labelDescription, textBoxInput);
         }
 
         private void buttonOK_Click(object sender, EventArgs e)

@@ -7,7 +7,7 @@ namespace CtrlSetup
     /// <summary>
     /// 接続パスワード入力ダイアログ
     /// </summary>
-    public class FormPasswordInput : Form
+    public class FormPasswordInput : DialogForm
     {
         private TextBox textBoxPassword;
 
@@ -20,15 +20,7 @@ namespace CtrlSetup
             Button buttonOK = new Button() { Name = "buttonOK", Text = "OK", DialogResult = DialogResult.OK, Location = new Point(116, 70) };
             Button buttonCancel = new Button() { Name = "buttonCancel", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(197, 70) };
 
-            Text = "Password";
-            ClientSize = new Size(284, 105);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
-            Controls.AddRange(new Control[] { label, textBoxPassword, buttonOK, buttonCancel });
+            InitDialog("Password", new Size(284, 105), buttonOK, buttonCancel, label, textBoxPassword);
         }
     }
 }
