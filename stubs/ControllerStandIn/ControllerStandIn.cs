@@ -153,7 +153,7 @@ namespace ControllerStandIn
 
         private void Ack() => Send(101);
 
-        private void Fail(uint msgNum, uint code = 1) => Send(102, code, BitConverter.GetBytes(msgNum));
+        private void Fail(uint msgNum) => Send(102, 1, BitConverter.GetBytes(msgNum));
 
         private static byte[] ReadExactly(NetworkStream stream, int size)
         {
