@@ -47,7 +47,7 @@ namespace CtrlSetup.Tests
         [Fact]
         public void PasswordIsAskedAndAWrongOneIsRefusedWithTheHint()
         {
-            StandIn ctrl = Controller("--password", "secret");
+            StandIn ctrl = Controller("--passena", "1", "--password", "secret");
             using (var w = ConnectPage(ctrl))
             {
                 w.Click("buttonNext");

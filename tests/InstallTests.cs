@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using ControllerStandIn;
 using CtrlSetupLib;
@@ -183,6 +184,22 @@ namespace CtrlSetup.Tests
                 Assert.Contains("✓ Send password authentication", w.Text("labelProgress"));
             }
             Assert.False(ctrl.PassEnabled);
+            ctrl.Stop();
+        }
+
+        [Fact]
+        public void GlobalAddressWithAPasswordIsUpgradedWithoutTheDisableOffer()
+        {
+            Packages.Make("Setup.cdp", "1.2.0.0");
+            StandIn ctrl = ConnectTests.Controller("--ip", "203.0.113.10", "--passena", "1", "--password", "secret");
+            using (Wizard w = ConnectTests.ConnectPage(ctrl))
+            {
+                w.Click("buttonNext");
+                Wizard.OnDialog<FormPasswordInput>(d => { d.Controls.Find("textBoxPassword", true)[0].Text = "secret"; d.AcceptButton.PerformClick(); });
+                WaitInfoRead(w);
+                Assert.False(w.Ui(() => w.Find("checkBoxInfoAuthDisable").Visible));
+                Assert.Empty(Application.OpenForms.OfType<FormAuthConfirm>());
+            }
             ctrl.Stop();
         }
 

@@ -81,7 +81,7 @@ namespace CtrlSetup.Tests
         [Fact]
         public void IpCommandsReturnTheirPrintsAndAuthPasswordIsRead()
         {
-            StandIn ctrl = ConnectTests.Controller("--password", "pw123", "--name", "CellA");
+            StandIn ctrl = ConnectTests.Controller("--passena", "1", "--password", "pw123", "--name", "CellA");
             using (var mgr = Connected(ctrl, "pw123"))
             {
                 Assert.Equal(ResultCode.OK, mgr.ExecIPCommand(IP_CMD.SYS_CONFIG, out string[] prints));

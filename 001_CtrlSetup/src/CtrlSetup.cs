@@ -513,9 +513,6 @@ namespace CtrlSetup
             parentForm.AuthDisableVisible = false;
             parentForm.AuthDisableChangeable = false;
             parentForm.AuthDisableUnderstand = true;
-            // CurPasswordExist is reset here after GetControllerInfo set it, so the Upgrade check
-            // below always sees false.
-            parentForm.CurPasswordExist = false;
 
             // On a local only address the option stays hidden and no confirmation dialog is shown.
             if (!CommonFunc.IsGlobalAddress(parentForm.CurIpAddress))    // Local only address

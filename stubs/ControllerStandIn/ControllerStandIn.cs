@@ -29,7 +29,6 @@ namespace ControllerStandIn
         public byte[] HardwareType = { 1, 0, 0, 0 };
         public uint Tasks = 0;
         public bool PassEnabled = false;
-        public bool PassExists = false;
         public string Password = "";
         public int MnpNum = 1;
         public int Port = ControllerAddress.PortVirtual;
@@ -73,7 +72,6 @@ namespace ControllerStandIn
                     case "--hwtype": HardwareType = v.Split(',').Select(byte.Parse).ToArray(); break;
                     case "--tasks": Tasks = uint.Parse(v); break;
                     case "--passena": PassEnabled = v == "1"; break;
-                    case "--passexist": PassExists = v == "1"; break;
                     case "--password": Password = v; break;
                     case "--mnp": MnpNum = int.Parse(v); break;
                     case "--folder": Folder = v; break;
@@ -193,10 +191,10 @@ namespace ControllerStandIn
         private void Serve()
         {
             var stream = new NetworkStream(client);
-            authenticated = (Password == "");
+            authenticated = !(PassEnabled && Password != "");
             received.Clear();
 
-            // 接続パスワードがあるときはコード付きの 50 を先に送る
+            // パスワード認証が有効でパスワードがあるときはコード付きの 50 を先に送る
             if (!authenticated)
                 Send(50, (uint)passCode << 16);
             Send(15, 2);
@@ -312,7 +310,7 @@ namespace ControllerStandIn
                     SendString(132, Password);
                     break;
                 case 147:
-                    Send(148, PassExists ? 1u : 0u);
+                    Send(148, Password != "" ? 1u : 0u);
                     break;
                 case 407:   // リセット：設定を反映して切断する
                     Ack();
