@@ -92,8 +92,11 @@ namespace CtrlSetup.Tests
                 Assert.Empty(prints);
                 Assert.Equal(ResultCode.OK, mgr.GetAuthPassword(out string password));
                 Assert.Equal("pw123", password);
+
+                // The controller closing the connection disconnects the manager.
+                ctrl.Stop();
+                Wizard.WaitFor(() => !mgr.Connected, 5000);
             }
-            ctrl.Stop();
         }
 
         private static string ReleaseFile(string version)
@@ -113,6 +116,10 @@ namespace CtrlSetup.Tests
             Assert.Equal(new ushort[] { 3, 4, 5, 6 }, bin.Info.version);
             Assert.Equal(new DateTime(2026, 3, 4), bin.Info.establishedDate);
             Assert.True(bin.Info.licenseFree);
+            // A file that another reader holds open is read too.
+            string held = ReleaseFile("3.4.5.7");
+            using (File.Open(held, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal(ResultCode.OK, bin.Load(held));
 
             Assert.Equal(ResultCode.E_Format, bin.Load(ReleaseFile("3.4.5")));
             Assert.False(bin.Available);

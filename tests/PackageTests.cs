@@ -22,6 +22,8 @@ namespace CtrlSetup.Tests
         public void PackedFolderUnpacksToTheSameFiles()
         {
             string file = Pack(out string src);
+            // The package is only read, so a reader that holds it open does not stop the unpack.
+            using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read))
             using (var unpack = new FileUnpack())
             {
                 Assert.Equal(ResultCode.OK, unpack.Unpack(file));

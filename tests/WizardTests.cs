@@ -58,8 +58,7 @@ namespace CtrlSetup.Tests
         {
             Assert.Equal("The checksum of the firmware data file is invalid.", CommonFunc.GetErrorMessage(ResultCode.E_CheckSum));
             Assert.Equal("Cannot connect to the controller.", CommonFunc.GetErrorMessage(ResultCode.E_Connect));
-            // E_NoRobot shares the folder-not-empty text; a code without a case gets its name.
-            Assert.Equal(CommonFunc.GetErrorMessage(ResultCode.E_FolderNotEmpty), CommonFunc.GetErrorMessage(ResultCode.E_NoRobot));
+            // A code without a case gets its name.
             Assert.Equal("ERROR E_NotReadCtrlName", CommonFunc.GetErrorMessage(ResultCode.E_NotReadCtrlName));
         }
     }

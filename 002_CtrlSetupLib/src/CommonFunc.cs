@@ -96,9 +96,7 @@ namespace CtrlSetupLib
                 case ResultCode.E_UnsignFile:       msg = Properties.Resources.Msg_E_UnsignFile; break;
                 case ResultCode.E_Unzip:            msg = Properties.Resources.Msg_E_Unzip; break;
                 case ResultCode.E_TarExtruct:       msg = Properties.Resources.Msg_E_TarExtruct; break;
-                // E_NoRobot reuses the folder-not-empty resource string, so both codes show the
-                // same text.
-                case ResultCode.E_NoRobot:          msg = Properties.Resources.Msg_E_FolderNotEmpty; break;
+                case ResultCode.E_NoRobot:          msg = Properties.Resources.Msg_E_NoRobot; break;
                 case ResultCode.E_Unpack:           msg = Properties.Resources.Msg_E_Unpack; break;
                 case ResultCode.E_CheckSum:         msg = Properties.Resources.Msg_E_CheckSum; break;
                 case ResultCode.E_Format:           msg = Properties.Resources.Msg_E_Format; break;

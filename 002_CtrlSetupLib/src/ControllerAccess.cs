@@ -313,8 +313,8 @@ namespace CtrlSetupLib
             try
             {
                 int n = socket.EndReceive(result);
-                // A read of zero means the peer closed; no disconnect callback fires then, but
-                // receiving is re-armed.
+                // A read of zero means the peer closed; the disconnect callback fires and
+                // receiving stops.
                 if(n > 0) 
                 { 
                     // TCP may split or merge frames, so bytes are queued and whole messages are
@@ -328,6 +328,11 @@ namespace CtrlSetupLib
                     {
                         OnReceive(in msg, in lParamArray);
                     }
+                }
+                else
+                {
+                    OnDiscoccect();
+                    return;
                 }
 
                 // 継続して受信する

@@ -89,7 +89,7 @@ namespace CtrlSetupLib
         private const uint LICENSE_POS_EXPERY = LICENSE_POS_KEY + LICENSE_SIZE_KEY;
         private const uint LICENSE_POS_OPTION_BIT = LICENSE_POS_EXPERY + LICENSE_SIZE_EXPERY;
 
-        private static ManualResetEvent _received = new ManualResetEvent(false);
+        private ManualResetEvent _received = new ManualResetEvent(false);
 
         private void AddLog(string str, bool force = false, bool omitTime = false)
         {

@@ -36,6 +36,7 @@ namespace CtrlSetupLib
         public virtual void Dispose()
         {
             CleanUp();
+            tempFolder.Dispose();
         }
 
         public virtual void CleanUp()

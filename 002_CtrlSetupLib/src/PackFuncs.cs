@@ -200,7 +200,7 @@ namespace CtrlSetupLib
                     return ResultCode.E_PackFileVer;
                 }
 
-                using (FileStream fs = new FileStream(srcFile, FileMode.Open, FileAccess.ReadWrite))
+                using (FileStream fs = new FileStream(srcFile, FileMode.Open, FileAccess.Read))
                 {
                     ushort checkSum = 0;
                     rc = CommonFunc.CulcCheckSum(fs, out checkSum, offset);

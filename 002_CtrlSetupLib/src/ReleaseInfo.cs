@@ -42,7 +42,7 @@ namespace CtrlSetupLib
             RELEASE_INFO info;
             try
             {
-                using (var stream = System.IO.File.Open(path, System.IO.FileMode.Open))
+                using (var stream = System.IO.File.OpenRead(path))
                 {
                     int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(RELEASE_INFO));
                     byte[] buf = new byte[size];
