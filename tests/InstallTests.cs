@@ -170,21 +170,27 @@ namespace CtrlSetup.Tests
         public void GlobalAddressOffersToDisableThePasswordAndInstallAppliesIt()
         {
             Packages.Make("Setup.cdp", "1.2.0.0");
-            StandIn ctrl = ConnectTests.Controller("--ip", "203.0.113.10", "--passena", "1");
-            using (Wizard w = ConnectTests.ConnectPage(ctrl))
+            // A controller that keeps its setting fails the install before the restart.
+            foreach (bool kept in new[] { false, true })
             {
-                w.Click("buttonNext");
-                Wizard.OnDialog<FormAuthConfirm>(d => d.AcceptButton.PerformClick());
-                Wizard.WaitFor(() => w.Ui(() => w.Find("checkBoxInfoAuthDisable").Visible && w.Find("checkBoxInfoAuthDisable").Enabled));
-                w.Ui(() => ((CheckBox)w.Find("checkBoxInfoAuthDisable")).Checked = true);
+                StandIn ctrl = ConnectTests.Controller("--ip", "203.0.113.10", "--passena", "1");
+                ctrl.PassEnabledKept = kept;
+                using (Wizard w = ConnectTests.ConnectPage(ctrl))
+                {
+                    w.Click("buttonNext");
+                    Wizard.OnDialog<FormAuthConfirm>(d => d.AcceptButton.PerformClick());
+                    Wizard.WaitFor(() => w.Ui(() => w.Find("checkBoxInfoAuthDisable").Visible && w.Find("checkBoxInfoAuthDisable").Enabled));
+                    w.Ui(() => ((CheckBox)w.Find("checkBoxInfoAuthDisable")).Checked = true);
 
-                w.Click("buttonNext");
-                Assert.StartsWith("Connection will not be secured", Wizard.Answer("Yes"));
-                Wizard.WaitFor(() => w.Text("labelCompletedCopy").StartsWith("Please click the Next button"));
-                Assert.Contains("✓ Send password authentication", w.Text("labelProgress"));
+                    w.Click("buttonNext");
+                    Assert.StartsWith("Connection will not be secured", Wizard.Answer("Yes"));
+                    Wizard.WaitFor(() => w.Text("labelCompletedCopy").StartsWith(kept ? "An error occurred" : "Please click the Next button"));
+                    Assert.Contains((kept ? "→" : "✓") + " Send password authentication", w.Text("labelProgress"));
+                    Assert.Equal(kept ? 0 : 1, ctrl.Restarts);
+                }
+                Assert.Equal(kept, ctrl.PassEnabled);
+                ctrl.Stop();
             }
-            Assert.False(ctrl.PassEnabled);
-            ctrl.Stop();
         }
 
         [Fact]
@@ -199,6 +205,10 @@ namespace CtrlSetup.Tests
                 WaitInfoRead(w);
                 Assert.False(w.Ui(() => w.Find("checkBoxInfoAuthDisable").Visible));
                 Assert.Empty(Application.OpenForms.OfType<FormAuthConfirm>());
+
+                // The reconnect after the restart gives the password again.
+                w.Click("buttonNext");
+                Wizard.WaitFor(() => w.Text("labelCompletedCopy").StartsWith("Please click the Next button"));
             }
             ctrl.Stop();
         }

@@ -299,7 +299,7 @@ namespace CtrlSetup
 
         public void OnSettingCtrlName()
         {
-            FormInputString dlg = new FormInputString("Controller Name", parentForm.CurCtrlName, MessageDefine.ControllerNameSettingDescription, "");
+            using FormInputString dlg = new FormInputString("Controller Name", parentForm.CurCtrlName, MessageDefine.ControllerNameSettingDescription, "");
             if (dlg.ShowDialog(parentForm) == DialogResult.Cancel)
             {
                 return;
@@ -310,7 +310,7 @@ namespace CtrlSetup
 
         public void OnSettingSerialNo()
         {
-            FormInputString dlg = new FormInputString("Serial No.", parentForm.CurSerialNo, MessageDefine.SerialNoSettingDescription, MessageDefine.SerialNoChangingConfirm);
+            using FormInputString dlg = new FormInputString("Serial No.", parentForm.CurSerialNo, MessageDefine.SerialNoSettingDescription, MessageDefine.SerialNoChangingConfirm);
 
             if (dlg.ShowDialog(parentForm) == DialogResult.Cancel)
             {
@@ -322,7 +322,7 @@ namespace CtrlSetup
 
         public void OnSettingMacAddress()
         {
-            FormInputString dlg = new FormInputString("MAC Address", CommonFunc.MacAddressToString(parentForm.CurMacAddress), MessageDefine.MacAddressSettingDescription, "");
+            using FormInputString dlg = new FormInputString("MAC Address", CommonFunc.MacAddressToString(parentForm.CurMacAddress), MessageDefine.MacAddressSettingDescription, "");
 
             dlg.isValidString = CommonFunc.VerifyMacAddressFormat;
 
@@ -541,7 +541,7 @@ namespace CtrlSetup
             // the option may only be changed once the operator confirms with OK.
             parentForm.AuthDisableVisible = true;
 
-            FormAuthConfirm dlg2 = new FormAuthConfirm();
+            using FormAuthConfirm dlg2 = new FormAuthConfirm();
             if (dlg2.ShowDialog(parentForm) == DialogResult.OK)
             {
                 parentForm.AuthDisableChangeable = true;

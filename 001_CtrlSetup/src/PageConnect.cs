@@ -169,7 +169,7 @@ namespace CtrlSetup {
             case ResultCode.E_PasswordRequired:
                 {
                     Cursor bkCursor = Cursor.Current;
-                    FormPasswordInput dlg = new FormPasswordInput();
+                    using FormPasswordInput dlg = new FormPasswordInput();
                     DialogResult dlgret = dlg.ShowDialog(parentForm);
                     if (dlgret != DialogResult.OK) {
                         return ResultCode.Cancel;

@@ -123,6 +123,10 @@ namespace CtrlSetup {
                 text = "Applying new MAC Address.";
                 break;
 
+            case CopyStep.HardwareType:
+                text = "Applying new Hardware Type.";
+                break;
+
             case CopyStep.PasswordDissable:
                 text = "Applying new Password Authentication Setting.";
                 break;
@@ -326,7 +330,7 @@ namespace CtrlSetup {
         private ResultCode ProcPasswordDissable() {
             ResultCode rc;
             bool newAuthEnable = parentForm.NewAuthEnable;
-            // The setting is read back after it is written, so a mismatch can be logged.
+            // The setting is read back after it is written; a mismatch is logged and fails the step.
             rc = ctrlManager.SetPasswordEnabled(ref newAuthEnable);
             if (rc != ResultCode.OK) {
                 return rc;
@@ -339,7 +343,7 @@ namespace CtrlSetup {
             }
             if (curAuthEnable != parentForm.NewAuthEnable) {
                 FormCommLog.AddLogErr("Password Authentication settings have not been changed!");
-                return rc;
+                return ResultCode.Error;
             }
 
             return ResultCode.OK;
@@ -386,7 +390,7 @@ namespace CtrlSetup {
                 ctrlManager.Address,
                 ctrlManager.Port,
                 120000,
-                "");
+                ctrlManager.Password);
             if (ret != ResultCode.OK) {
                 return ret;
             }

@@ -20,6 +20,8 @@ namespace CtrlSetupLib
 
         public int Port { get; private set; }
 
+        public string Password { get; private set; }
+
         public bool PasswordReq { get; private set; }
 
         public bool HidePollingLog { get; set; }
@@ -131,6 +133,7 @@ namespace CtrlSetupLib
 
             Address = addr;
             Port = port;
+            Password = password;
             int startTime = Environment.TickCount;
             bool connected = false;
 

@@ -29,6 +29,8 @@ namespace ControllerStandIn
         public byte[] HardwareType = { 1, 0, 0, 0 };
         public uint Tasks = 0;
         public bool PassEnabled = false;
+        /// <summary>Set by a test: SET_PW_ENABLE is acknowledged but the setting stays as it is.</summary>
+        public bool PassEnabledKept = false;
         public string Password = "";
         public int MnpNum = 1;
         public int Port = ControllerAddress.PortVirtual;
@@ -445,7 +447,7 @@ namespace ControllerStandIn
             if (cmd == IP_CMD.GET_PW_ENABLE)
                 prints.Add(PassEnabled ? "1" : "0");
             else if (items[0] == IP_CMD.SET_PW_ENABLE && items.Length == 2 && (items[1] == "0" || items[1] == "1"))
-                PassEnabled = items[1] == "1";
+                PassEnabled = PassEnabledKept ? PassEnabled : items[1] == "1";
             else if (cmd == IP_CMD.SYS_CONFIG)
             {
                 prints.Add("Controller Name : " + Name);
