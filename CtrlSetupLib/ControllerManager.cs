@@ -276,11 +276,11 @@ namespace CtrlSetupLib
 
             switch (msg.msgNum)
             {
-                case 755:
+                case (uint)WBMSG.WM_WB_NTF_PRINT:
                     resPrintList.Add(CommonFunc.lParamArrayToString(lParamArray));
                     break;
 
-                case 50:
+                case (uint)WBMSG.WM_WB_PWD_AUTHENTICATION:
                     AddLogCmt("A connection PASSWORD has been requested!");
                     _passwordCode = (byte)(msg.wParam >> 16);
                     PasswordReq = true;
@@ -305,7 +305,7 @@ namespace CtrlSetupLib
         {
             uint resmsg = 0, reswp = 0, reslp = 0;
 
-            if (msg.msgNum == 16)
+            if (msg.msgNum == (uint)WBMSG.WB_WB_PC_POLLING70)
             {
                 switch (msg.wParam)
                 {
@@ -313,7 +313,7 @@ namespace CtrlSetupLib
                         break;
 
                     case 1:
-                        resmsg = 16;
+                        resmsg = (uint)WBMSG.WB_WB_PC_POLLING70;
                         reswp = 2;
                         reslp = (uint)Environment.TickCount;
                         break;
@@ -321,24 +321,24 @@ namespace CtrlSetupLib
                     case 3:
                     case 4:
                     case 5:
-                        resmsg = 16;
+                        resmsg = (uint)WBMSG.WB_WB_PC_POLLING70;
                         reswp = msg.wParam;
                         reslp = (uint)Environment.TickCount;
                         break;
 
                     case 100:
-                        resmsg = 16;
+                        resmsg = (uint)WBMSG.WB_WB_PC_POLLING70;
                         reswp = 4;
                         reslp = (uint)Environment.TickCount;
                         break;
                 }
             }
-            else if (msg.msgNum == 15)
+            else if (msg.msgNum == (uint)WBMSG.WM_WB_PC_HANDSHAKE70)
             {
                 switch (msg.wParam)
                 {
                     case 2:
-                        resmsg = 16;
+                        resmsg = (uint)WBMSG.WB_WB_PC_POLLING70;
                         reswp = 1;
                         reslp = (uint)Environment.TickCount;
                         break;
@@ -390,7 +390,7 @@ namespace CtrlSetupLib
         private ResultCode SendRecvWBMsg(uint msg, uint waitMsgOK, uint wParam = 0, uint lParam = 0)
         {
             reslParamArray = new byte[] { };
-            uint resError = 102;
+            uint resError = (uint)WBMSG.WM_WB_RSP_REQUEST_FAILED;
             resPrintList.Clear();
 
             if (!Connected)
@@ -428,7 +428,7 @@ namespace CtrlSetupLib
         private ResultCode SendRecvWBMsg(uint msg, uint waitMsgOK, uint wParam, in string lParamStr)
         {
             reslParamArray = new byte[] { };
-            uint resError = 102;
+            uint resError = (uint)WBMSG.WM_WB_RSP_REQUEST_FAILED;
             resPrintList.Clear();
 
             if (!Connected)
@@ -468,7 +468,7 @@ namespace CtrlSetupLib
         private ResultCode SendRecvWBMsg(uint msg, uint waitMsgOK, uint wParam, in byte[] lParamArray)
         {
             reslParamArray = new byte[] { };
-            uint resError = 102;
+            uint resError = (uint)WBMSG.WM_WB_RSP_REQUEST_FAILED;
             resPrintList.Clear();
 
             if (!Connected)
@@ -514,7 +514,7 @@ namespace CtrlSetupLib
             {
                 uint wpara = CommonFunc.MakeUInt32(1, 0);
                 uint lpara = 32768;
-                result = SendRecvWBMsg(168, 101, wpara, lpara);
+                result = SendRecvWBMsg((uint)WBMSG.WM_WB_SET_PC_CONSOLE_TYPE, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, wpara, lpara);
                 if (result != ResultCode.OK)
                     return result;
             }
@@ -522,7 +522,7 @@ namespace CtrlSetupLib
             {
                 uint wpara = CommonFunc.MakeUInt32(0, 0);
                 uint lpara = 32768;
-                if (!CtrlAccess.SendWBMsg(168, wpara, lpara))
+                if (!CtrlAccess.SendWBMsg((uint)WBMSG.WM_WB_SET_PC_CONSOLE_TYPE, wpara, lpara))
                 {
                     AddLogErr("SendRecvWBMsg : Send Error");
                     return ResultCode.E_Send;
@@ -542,7 +542,7 @@ namespace CtrlSetupLib
             uint wpara = CommonFunc.MakeUInt32(4, 3);
             uint lpara = 32768;
 
-            result = SendRecvWBMsg(168, 750, wpara, lpara);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SET_PC_CONSOLE_TYPE, (uint)WBMSG.WM_WB_NTF_CONTROLLER_STATUS, wpara, lpara);
             if (result != ResultCode.OK)
                 return result;
 
@@ -555,8 +555,8 @@ namespace CtrlSetupLib
         /// </summary>
         public ResultCode ChangeToProgramMode()
         {
-            uint msg = 409;
-            uint resMsg = 101;
+            uint msg = (uint)WBMSG.WM_WB_SET_OPERATION_MODE;
+            uint resMsg = (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS;
             uint wParam = 4;
             string lParamStr = "";
             ResultCode result = SendRecvWBMsg(msg, resMsg, wParam, lParamStr);
@@ -573,7 +573,7 @@ namespace CtrlSetupLib
         {
             type = new HWINFO();
             ResultCode result;
-            result = SendRecvWBMsg(177, 178, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_CONTROLLER_TYPE, (uint)WBMSG.WM_WB_RSP_CONTROLLER_TYPE, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -599,7 +599,7 @@ namespace CtrlSetupLib
         {
             type = new byte[32];
             ResultCode result;
-            result = SendRecvWBMsg(7053, 7054, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_HARDWARE_TYPE, (uint)WBMSG.WM_WB_RSP_HARDWARE_TYPE, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -624,7 +624,7 @@ namespace CtrlSetupLib
         public ResultCode SetHardwareType(in byte[] type)
         {
             ResultCode result;
-            result = SendRecvWBMsg(7055, 101, 0, type);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SET_HARDWARE_TYPE, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, 0, type);
             if (result != ResultCode.OK)
                 return result;
 
@@ -638,7 +638,7 @@ namespace CtrlSetupLib
         {
             version = new ushort[4];
             ResultCode result;
-            result = SendRecvWBMsg(112, 113, 1, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_CONTROLLER_VER, (uint)WBMSG.WM_WB_RSP_CONTROLLER_VER, 1, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -659,7 +659,7 @@ namespace CtrlSetupLib
         {
             name = "";
             ResultCode result;
-            result = SendRecvWBMsg(115, 116, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_CONTROLLER_NAME, (uint)WBMSG.WM_WB_RSP_CONTROLLER_NAME, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -679,7 +679,7 @@ namespace CtrlSetupLib
         public ResultCode SetControllerName(in string name)
         {
             ResultCode result;
-            result = SendRecvWBMsg(114, 101, 0, name);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SET_CONTROLLER_NAME, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, 0, name);
             if (result != ResultCode.OK)
                 return result;
 
@@ -694,7 +694,7 @@ namespace CtrlSetupLib
         {
             serial = "";
             ResultCode result;
-            result = SendRecvWBMsg(120, 121, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_SERIALNO, (uint)WBMSG.WM_WB_RSP_SERIALNO, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -714,7 +714,7 @@ namespace CtrlSetupLib
         public ResultCode SetSerialNo(in string serial)
         {
             ResultCode result;
-            result = SendRecvWBMsg(119, 101, 0, serial);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SET_SERIALNO, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, 0, serial);
             if (result != ResultCode.OK)
                 return result;
 
@@ -729,7 +729,7 @@ namespace CtrlSetupLib
             byte[] ma = new byte[6];
             mac = new PhysicalAddress(ma);
             ResultCode result;
-            result = SendRecvWBMsg(171, 172, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_MACADDRESS2, (uint)WBMSG.WM_WB_RSP_MACADDRESS2, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -757,7 +757,7 @@ namespace CtrlSetupLib
             byte[] ma = mac.GetAddressBytes();
             uint wparam = (uint)((ma[0] << 24) + (ma[1] << 16) + (ma[2] << 8) + ma[3]);
             uint lparam = (uint)((ma[4] << 24) + (ma[5] << 16));
-            result = SendRecvWBMsg(7003, 101, wparam, lparam);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SET_MACADDRESS, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, wparam, lparam);
             if (result != ResultCode.OK)
                 return result;
 
@@ -772,7 +772,7 @@ namespace CtrlSetupLib
             ip = new IPAddress(new byte[4]);
             mask = new IPAddress(new byte[4]);
             ResultCode result;
-            result = SendRecvWBMsg(123, 124, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_IPADDRESS, (uint)WBMSG.WM_WB_RSP_IPADDRESS, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -805,7 +805,7 @@ namespace CtrlSetupLib
         {
             license = new LicenseInfo();
             ResultCode result;
-            result = SendRecvWBMsg(7060, 7061, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_UPGRADE_LICENSEKEY, (uint)WBMSG.WM_WB_RSP_UPGRADE_LICENSEKEY, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -857,7 +857,7 @@ namespace CtrlSetupLib
             AddLogCmt("Execute IP Command \"" + cmd + "\"");
 
             ResultCode result;
-            result = SendRecvWBMsg(712, 753, 0, cmd);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_EXEC_IP_COMMAND3, (uint)WBMSG.WM_WB_NTF_IP_COMMAND_END, 0, cmd);
             if (result != ResultCode.OK)
                 return result;
 
@@ -944,7 +944,7 @@ namespace CtrlSetupLib
 
             ResultCode result;
             uint wParam = 2;
-            result = SendRecvWBMsg(131, 132, wParam, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_PASSWORD, (uint)WBMSG.WM_WB_RSP_PASSWORD, wParam, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -965,7 +965,7 @@ namespace CtrlSetupLib
             exist = false;
             ResultCode result;
             uint wParam = 2;
-            result = SendRecvWBMsg(147, 148, wParam, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_PASSWORD_EXIST, (uint)WBMSG.WM_WB_RSP_PASSWORD_EXIST, wParam, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -985,7 +985,7 @@ namespace CtrlSetupLib
 
             uint wParam = CommonFunc.MakeUInt32(0, (UInt16)pw.Length);
 
-            if (!CtrlAccess.SendWBMsg(50, wParam, pw))
+            if (!CtrlAccess.SendWBMsg((uint)WBMSG.WM_WB_PWD_AUTHENTICATION, wParam, pw))
             {
                 AddLogErr("SendAuthPassword : Send Error");
                 return ResultCode.E_Send;
@@ -1006,7 +1006,7 @@ namespace CtrlSetupLib
             ResultCode result;
             uint wParam = restart ? 1u : 0u;
             uint lParam = CommonFunc.MakeUInt32(40, 0);
-            result = SendRecvWBMsg(407, 101, wParam, lParam);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_RESET_CONTROLLER, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, wParam, lParam);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1025,7 +1025,7 @@ namespace CtrlSetupLib
                 return ResultCode.E_NotConnected;
             }
 
-            if (!CtrlAccess.SendWBMsg(15, 4, 1))
+            if (!CtrlAccess.SendWBMsg((uint)WBMSG.WM_WB_PC_HANDSHAKE70, 4, 1))
                 return ResultCode.E_Send;
 
             return ResultCode.OK;
@@ -1050,7 +1050,7 @@ namespace CtrlSetupLib
             Marshal.Copy(ptr, lParamArray, 0, size);
             Marshal.FreeHGlobal(ptr);
 
-            result = SendRecvWBMsg(127, 101, 0, lParamArray);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SET_DATE, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, 0, lParamArray);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1066,7 +1066,7 @@ namespace CtrlSetupLib
         {
             ResultCode result;
 
-            result = SendRecvWBMsg(405, 101, type, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_ABORT_ALL, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, type, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1080,7 +1080,7 @@ namespace CtrlSetupLib
         {
             count = 0;
             ResultCode result;
-            result = SendRecvWBMsg(580, 581, 2, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_ALLTASK_INFO4, (uint)WBMSG.WM_WB_RSP_ALLTASK_INFO4, 2, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1139,7 +1139,7 @@ namespace CtrlSetupLib
             ResultCode result;
             uint wParam = CommonFunc.MakeUInt32(1, 1);
             uint lParam = 0;
-            result = SendRecvWBMsg(151, 152, wParam, lParam);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_FILE_TRANSPORT, (uint)WBMSG.WM_WB_RSP_FILE_TRANSPORT, wParam, lParam);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1154,7 +1154,7 @@ namespace CtrlSetupLib
             ResultCode result;
             uint wParam = CommonFunc.MakeUInt32(1, 2);
             uint lParam = 0;
-            result = SendRecvWBMsg(151, 152, wParam, lParam);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_FILE_TRANSPORT, (uint)WBMSG.WM_WB_RSP_FILE_TRANSPORT, wParam, lParam);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1169,7 +1169,7 @@ namespace CtrlSetupLib
             ResultCode result;
             uint wParam = CommonFunc.MakeUInt32(5, 0);
             
-            result = SendRecvWBMsg(151, 152, wParam, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_FILE_TRANSPORT, (uint)WBMSG.WM_WB_RSP_FILE_TRANSPORT, wParam, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1184,7 +1184,7 @@ namespace CtrlSetupLib
             ResultCode result;
             uint wParam = CommonFunc.MakeUInt32(5, 0);
             uint lParam = 0;
-            result = SendRecvWBMsg(151, 152, wParam, lParam);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_FILE_TRANSPORT, (uint)WBMSG.WM_WB_RSP_FILE_TRANSPORT, wParam, lParam);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1235,7 +1235,7 @@ namespace CtrlSetupLib
             Marshal.Copy(ptr, lParamArray, 0, size);
             Marshal.FreeHGlobal(ptr);
 
-            result = SendRecvWBMsg(20, 101, 0, lParamArray);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_PUT_FILE_START, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, 0, lParamArray);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1248,7 +1248,7 @@ namespace CtrlSetupLib
 
             uint wParam = error ? 1u : 0u;
             uint lParam = 0;
-            result = SendRecvWBMsg(23, 101, wParam, lParam);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_PUT_FILE_END, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, wParam, lParam);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1309,7 +1309,7 @@ namespace CtrlSetupLib
 
             uint wParam = CommonFunc.MakeUInt32((UInt16)size, seqNo);
 
-            result = SendRecvWBMsg(21, 22, wParam, data);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_PUT_FILEDATA, (uint)WBMSG.WM_WB_RSP_PUT_FILEDATA, wParam, data);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1365,7 +1365,7 @@ namespace CtrlSetupLib
         private ResultCode StartGetFile(in string file, out WBP_FILE_INFO fileInfo)
         {
             fileInfo = new WBP_FILE_INFO();
-            ResultCode result = SendRecvWBMsg(24, 25, 0, file);
+            ResultCode result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_FILE_START, (uint)WBMSG.WM_WB_RSP_GET_FILE_START, 0, file);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1387,7 +1387,7 @@ namespace CtrlSetupLib
 
         private ResultCode EndGetFile()
         {
-            ResultCode result = SendRecvWBMsg(28, 101, 0, 0);
+            ResultCode result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_FILE_END, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1445,7 +1445,7 @@ namespace CtrlSetupLib
 
             uint wParam = CommonFunc.MakeUInt32((UInt16)size, seqNo);
 
-            result = SendRecvWBMsg(26, 27, wParam, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_FILEDATA, (uint)WBMSG.WM_WB_RSP_FILEDATA, wParam, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1475,7 +1475,7 @@ namespace CtrlSetupLib
             {
                 resTimeout = RESPONSE_TIMEOUT_INSTALL;
       
-                result = SendRecvWBMsg(30, 31, wParam, refDir);
+                result = SendRecvWBMsg((uint)WBMSG.WM_WB_INSTALL, (uint)WBMSG.WM_WB_RSP_INSTALL, wParam, refDir);
                 if (result != ResultCode.OK)
                     return result;
             }
@@ -1497,7 +1497,7 @@ namespace CtrlSetupLib
         {
             ResultCode result;
 
-            result = SendRecvWBMsg(247, 101, 0, mtrFileName);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SET_MT_ROBOT, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, 0, mtrFileName);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1512,7 +1512,7 @@ namespace CtrlSetupLib
             ResultCode result;
 
             uint wParam = clearMTR ? 1u : 0u;
-            result = SendRecvWBMsg(7058, 101, wParam, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_CLEANUP, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, wParam, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1527,7 +1527,7 @@ namespace CtrlSetupLib
             ResultCode result;
 
             uint wParam = (uint)mnp;
-            result = SendRecvWBMsg(216, 101, wParam, filename);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SAVE_MPD, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, wParam, filename);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1542,7 +1542,7 @@ namespace CtrlSetupLib
         {
             num = 0;
             ResultCode result;
-            result = SendRecvWBMsg(251, 252, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_MNPNUM, (uint)WBMSG.WM_WB_RSP_MNPNUM, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1558,7 +1558,7 @@ namespace CtrlSetupLib
         {
             ResultCode result;
 
-            result = SendRecvWBMsg(366, 101, 0, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_CLEAR_PROJ2, (uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS, 0, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1575,7 +1575,7 @@ namespace CtrlSetupLib
 
             ResultCode result;
             uint wParam = 1;
-            result = SendRecvWBMsg(125, 126, wParam, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SAVE_CURRENT_STATUS, (uint)WBMSG.WM_WB_RSP_SAVE_CURRENT_STATUS, wParam, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1610,7 +1610,7 @@ namespace CtrlSetupLib
             ResultCode result;
             uint wParam = 2;
 
-            result = SendRecvWBMsg(125, 126, wParam, 0);
+            result = SendRecvWBMsg((uint)WBMSG.WM_WB_SAVE_CURRENT_STATUS, (uint)WBMSG.WM_WB_RSP_SAVE_CURRENT_STATUS, wParam, 0);
             if (result != ResultCode.OK)
                 return result;
 
@@ -1629,7 +1629,7 @@ namespace CtrlSetupLib
         {
             if(HidePollingLog == true)
             {
-                if (msg.msgNum == 16)
+                if (msg.msgNum == (uint)WBMSG.WB_WB_PC_POLLING70)
                     return;
             }
 
@@ -1646,7 +1646,7 @@ namespace CtrlSetupLib
                     , lp);
                 AddLog(str);
 
-                if (msg.msgNum == 102)
+                if (msg.msgNum == (uint)WBMSG.WM_WB_RSP_REQUEST_FAILED)
                 {
                     str = string.Format("Err {0} : {1}({2})"
                         , msg.wParam
@@ -1664,7 +1664,7 @@ namespace CtrlSetupLib
                     , msg.wParam, msg.sizeLP);
                 AddLog(str);
 
-                if (msg.msgNum != 21 && msg.msgNum != 27)
+                if (msg.msgNum != (uint)WBMSG.WM_WB_PUT_FILEDATA && msg.msgNum != (uint)WBMSG.WM_WB_RSP_FILEDATA)
                 {
                     string[] strBinAry = MakeBinalyStr(lParamArray);
                     foreach (string s in strBinAry)

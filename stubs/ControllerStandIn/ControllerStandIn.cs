@@ -151,9 +151,9 @@ namespace ControllerStandIn
             Send(msgNum, wParam, Encoding.ASCII.GetBytes(str + "\0"));
         }
 
-        private void Ack() => Send(101);
+        private void Ack() => Send((uint)WBMSG.WM_WB_RSP_REQUEST_SUCCESS);
 
-        private void Fail(uint msgNum) => Send(102, 1, BitConverter.GetBytes(msgNum));
+        private void Fail(uint msgNum) => Send((uint)WBMSG.WM_WB_RSP_REQUEST_FAILED, 1, BitConverter.GetBytes(msgNum));
 
         private static byte[] ReadExactly(NetworkStream stream, int size)
         {
@@ -198,8 +198,8 @@ namespace ControllerStandIn
 
             // パスワード認証が有効でパスワードがあるときはコード付きの 50 を先に送る
             if (!authenticated)
-                Send(50, (uint)passCode << 16);
-            Send(15, 2);
+                Send((uint)WBMSG.WM_WB_PWD_AUTHENTICATION, (uint)passCode << 16);
+            Send((uint)WBMSG.WM_WB_PC_HANDSHAKE70, 2);
 
             int headSize = Marshal.SizeOf(typeof(WBMsg));
             while (true)
@@ -220,10 +220,10 @@ namespace ControllerStandIn
 
             switch (msg.msgNum)
             {
-                case 15:
-                case 16:
+                case (uint)WBMSG.WM_WB_PC_HANDSHAKE70:
+                case (uint)WBMSG.WB_WB_PC_POLLING70:
                     return true;
-                case 50:
+                case (uint)WBMSG.WM_WB_PWD_AUTHENTICATION:
                     byte[] pw = lp.Take(hi).Select(b => (byte)(b ^ passCode)).ToArray();
                     authenticated = Encoding.ASCII.GetString(pw) == Password;
                     Console.WriteLine(authenticated ? "password accepted" : "password refused");
@@ -238,117 +238,117 @@ namespace ControllerStandIn
 
             switch (msg.msgNum)
             {
-                case 168:   // コンソール種別
+                case (uint)WBMSG.WM_WB_SET_PC_CONSOLE_TYPE:   // コンソール種別
                     if (wp == CommonFunc.MakeUInt32(4, 3))
                     {
-                        Send(750);
+                        Send((uint)WBMSG.WM_WB_NTF_CONTROLLER_STATUS);
                     }
                     else if (lo != 0)
                         Ack();
                     break;
-                case 409:   // プログラムモード
+                case (uint)WBMSG.WM_WB_SET_OPERATION_MODE:   // プログラムモード
                     Ack();
                     break;
-                case 127:   // 時刻
+                case (uint)WBMSG.WM_WB_SET_DATE:   // 時刻
                     Records.Add("SetDate");
                     Ack();
                     break;
-                case 580:   // 実行中タスク数
-                    Send(581, Tasks);
+                case (uint)WBMSG.WM_WB_GET_ALLTASK_INFO4:   // 実行中タスク数
+                    Send((uint)WBMSG.WM_WB_RSP_ALLTASK_INFO4, Tasks);
                     break;
-                case 405:   // アボート
+                case (uint)WBMSG.WM_WB_ABORT_ALL:   // アボート
                     Tasks = 0;
                     Ack();
                     break;
-                case 177:
-                    Send(178, 0, ToBytes(new HWINFO() { MibID = Mib, DbID = Db }));
+                case (uint)WBMSG.WM_WB_GET_CONTROLLER_TYPE:
+                    Send((uint)WBMSG.WM_WB_RSP_CONTROLLER_TYPE, 0, ToBytes(new HWINFO() { MibID = Mib, DbID = Db }));
                     break;
-                case 7053:
-                    Send(7054, 0, HardwareType);
+                case (uint)WBMSG.WM_WB_GET_HARDWARE_TYPE:
+                    Send((uint)WBMSG.WM_WB_RSP_HARDWARE_TYPE, 0, HardwareType);
                     break;
-                case 7055:
+                case (uint)WBMSG.WM_WB_SET_HARDWARE_TYPE:
                     newHardwareType = lp;
                     Ack();
                     break;
-                case 112:
+                case (uint)WBMSG.WM_WB_GET_CONTROLLER_VER:
                     SendString(113, Version);
                     break;
-                case 115:
+                case (uint)WBMSG.WM_WB_GET_CONTROLLER_NAME:
                     SendString(116, Name);
                     break;
-                case 114:
+                case (uint)WBMSG.WM_WB_SET_CONTROLLER_NAME:
                     newName = str;
                     Ack();
                     break;
-                case 120:
+                case (uint)WBMSG.WM_WB_GET_SERIALNO:
                     SendString(121, Serial);
                     break;
-                case 119:
+                case (uint)WBMSG.WM_WB_SET_SERIALNO:
                     newSerial = str;
                     Ack();
                     break;
-                case 171:
-                    Send(172, (uint)((Mac[0] << 24) + (Mac[1] << 16) + (Mac[2] << 8) + Mac[3]), BitConverter.GetBytes((uint)((Mac[4] << 24) + (Mac[5] << 16))));
+                case (uint)WBMSG.WM_WB_GET_MACADDRESS2:
+                    Send((uint)WBMSG.WM_WB_RSP_MACADDRESS2, (uint)((Mac[0] << 24) + (Mac[1] << 16) + (Mac[2] << 8) + Mac[3]), BitConverter.GetBytes((uint)((Mac[4] << 24) + (Mac[5] << 16))));
                     break;
-                case 7003:
+                case (uint)WBMSG.WM_WB_SET_MACADDRESS:
                     uint l = BitConverter.ToUInt32(lp, 0);
                     newMac = new byte[] { (byte)(wp >> 24), (byte)(wp >> 16), (byte)(wp >> 8), (byte)wp, (byte)(l >> 24), (byte)(l >> 16) };
                     Ack();
                     break;
-                case 123:
-                    Send(124, 0, ToBytes(new WBP_ADDR_INFO()
+                case (uint)WBMSG.WM_WB_GET_IPADDRESS:
+                    Send((uint)WBMSG.WM_WB_RSP_IPADDRESS, 0, ToBytes(new WBP_ADDR_INFO()
                     {
                         dwAddress = BitConverter.ToUInt32(Ip.GetAddressBytes(), 0),
                         dwMask = BitConverter.ToUInt32(Mask.GetAddressBytes(), 0)
                     }));
                     break;
-                case 7060:  // アップグレードライセンス：持っていない
+                case (uint)WBMSG.WM_WB_GET_UPGRADE_LICENSEKEY:  // アップグレードライセンス：持っていない
                     Fail(7060);
                     break;
-                case 712:
+                case (uint)WBMSG.WM_WB_EXEC_IP_COMMAND3:
                     IpCommand(str);
                     break;
-                case 131:
+                case (uint)WBMSG.WM_WB_GET_PASSWORD:
                     SendString(132, Password);
                     break;
-                case 147:
-                    Send(148, Password != "" ? 1u : 0u);
+                case (uint)WBMSG.WM_WB_GET_PASSWORD_EXIST:
+                    Send((uint)WBMSG.WM_WB_RSP_PASSWORD_EXIST, Password != "" ? 1u : 0u);
                     break;
-                case 407:   // リセット：設定を反映して切断する
+                case (uint)WBMSG.WM_WB_RESET_CONTROLLER:   // リセット：設定を反映して切断する
                     Ack();
                     Restart();
                     return false;
-                case 151:   // ファイル転送の開始・終了
-                    Send(152);
+                case (uint)WBMSG.WM_WB_FILE_TRANSPORT:   // ファイル転送の開始・終了
+                    Send((uint)WBMSG.WM_WB_RSP_FILE_TRANSPORT);
                     break;
-                case 20:
+                case (uint)WBMSG.WM_WB_PUT_FILE_START:
                     PutFileStart(FromBytes<WBP_FILE_INFO>(lp));
                     break;
-                case 21:
+                case (uint)WBMSG.WM_WB_PUT_FILEDATA:
                     putFile?.Write(lp, 0, lo);
-                    Send(22, wp);
+                    Send((uint)WBMSG.WM_WB_RSP_PUT_FILEDATA, wp);
                     break;
-                case 23:
+                case (uint)WBMSG.WM_WB_PUT_FILE_END:
                     PutFileEnd(wp != 0);
                     break;
-                case 30:
+                case (uint)WBMSG.WM_WB_INSTALL:
                     Install();
                     break;
-                case 24:
+                case (uint)WBMSG.WM_WB_GET_FILE_START:
                     GetFileStart(str);
                     break;
-                case 26:
+                case (uint)WBMSG.WM_WB_GET_FILEDATA:
                     byte[] data = new byte[lo];
                     int n = getFile.Read(data, 0, lo);
                     Array.Resize(ref data, n);
-                    Send(27, wp, data);
+                    Send((uint)WBMSG.WM_WB_RSP_FILEDATA, wp, data);
                     break;
-                case 28:
+                case (uint)WBMSG.WM_WB_GET_FILE_END:
                     getFile?.Dispose();
                     getFile = null;
                     Ack();
                     break;
-                case 125:   // バックアップ：フォルダとファイル名
+                case (uint)WBMSG.WM_WB_SAVE_CURRENT_STATUS:   // バックアップ：フォルダとファイル名
                     if (wp == 1)
                     {
                         var names = new[] { Folder }.Concat(Directory.GetFiles(Folder, "*", SearchOption.AllDirectories)
@@ -356,17 +356,17 @@ namespace ControllerStandIn
                         SendString(126, string.Join("\0", names));
                     }
                     else
-                        Send(126);
+                        Send((uint)WBMSG.WM_WB_RSP_SAVE_CURRENT_STATUS);
                     break;
-                case 247:
-                case 7058:
-                case 216:
-                case 366:
+                case (uint)WBMSG.WM_WB_SET_MT_ROBOT:
+                case (uint)WBMSG.WM_WB_CLEANUP:
+                case (uint)WBMSG.WM_WB_SAVE_MPD:
+                case (uint)WBMSG.WM_WB_CLEAR_PROJ2:
                     Records.Add(string.Format("{0} {1} {2}", msg.msgNum, wp, str).Trim());
                     Ack();
                     break;
-                case 251:
-                    Send(252, (uint)MnpNum);
+                case (uint)WBMSG.WM_WB_GET_MNPNUM:
+                    Send((uint)WBMSG.WM_WB_RSP_MNPNUM, (uint)MnpNum);
                     break;
                 default:
                     Fail(msg.msgNum);
@@ -423,7 +423,7 @@ namespace ControllerStandIn
                     Version = text;
             }
             Records.Add("Install " + received.Count);
-            Send(31, received.Count == 0 ? 1u : 0u);
+            Send((uint)WBMSG.WM_WB_RSP_INSTALL, received.Count == 0 ? 1u : 0u);
         }
 
         private void GetFileStart(string path)
@@ -436,7 +436,7 @@ namespace ControllerStandIn
                 return;
             }
             getFile = new FileStream(local, FileMode.Open, FileAccess.Read);
-            Send(25, 0, ToBytes(info));
+            Send((uint)WBMSG.WM_WB_RSP_GET_FILE_START, 0, ToBytes(info));
         }
 
         private void IpCommand(string cmd)
@@ -466,7 +466,7 @@ namespace ControllerStandIn
 
             foreach (string p in prints)
                 SendString(755, p);
-            Send(753, 0, ToBytes(new ERRHIST() { errcode = err }));
+            Send((uint)WBMSG.WM_WB_NTF_IP_COMMAND_END, 0, ToBytes(new ERRHIST() { errcode = err }));
         }
 
         private void Restart()
