@@ -160,7 +160,7 @@ namespace CtrlSetup {
             }
 
             // A virtual controller gets 30 s to answer instead of 10 s.
-            int timeout = (WBCommon.UseVirtualController ? 30000 : 10000);
+            int timeout = (WBCommon.UseVirtualController ? WBConst.CONNECTION_TIMEOUT_V : WBConst.CONNECTION_TIMEOUT);
             // The first attempt always sends an empty password; a password is requested only when
             // the controller answers that one is needed.
             ResultCode ret = ctrlManager.Connect(addr, port, timeout, "");

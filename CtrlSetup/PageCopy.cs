@@ -382,14 +382,14 @@ namespace CtrlSetup {
             if (!WBCommon.UseVirtualController) {
                 // A real controller gets 30 s to go down and boot before the reconnect, which then
                 // waits up to 120 s. A virtual controller skips the 30 s wait.
-                Thread.Sleep(30000);
+                Thread.Sleep(WBConst.SHUTDOWN_WAIT);
             }
 
             // 再度接続
             ret = ctrlManager.Connect(
                 ctrlManager.Address,
                 ctrlManager.Port,
-                120000,
+                WBConst.CONNECTION_TIMEOUT_RESTART,
                 ctrlManager.Password);
             if (ret != ResultCode.OK) {
                 return ret;

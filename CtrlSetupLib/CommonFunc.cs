@@ -169,12 +169,12 @@ namespace CtrlSetupLib
         {
             if (!VerifyVersionFormat(str))
             {
-                return new ushort[4];
+                return new ushort[WBConst.VER_ITEM_CNT];
             }
             // Both '.' and ',' are accepted as separators, matching VerifyVersionFormat.
             string[] items = str.Split('.', ',');
-            ushort[] ver = new ushort[4];
-            for (int i = 0; i < 4; ++i)
+            ushort[] ver = new ushort[WBConst.VER_ITEM_CNT];
+            for (int i = 0; i < WBConst.VER_ITEM_CNT; ++i)
             {
                 // Parse tolerates the spaces the regex allows, but a part above 65535 throws
                 // OverflowException, which is not caught here.
@@ -194,7 +194,7 @@ namespace CtrlSetupLib
                 return "";
             }
             // Only exactly four parts are formatted; any other length gives an empty string.
-            if( ver.Length != 4)
+            if( ver.Length != WBConst.VER_ITEM_CNT)
             {
                 return "";
             }
@@ -216,7 +216,7 @@ namespace CtrlSetupLib
         {
             // Parts are compared from most significant to least; both arrays must hold at least
             // four items or this throws IndexOutOfRangeException.
-            for(int i=0; i < 4; ++i)
+            for(int i=0; i < WBConst.VER_ITEM_CNT; ++i)
             {
                 if(ver1[i] < ver2[i])
                 {

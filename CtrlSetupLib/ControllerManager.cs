@@ -636,7 +636,7 @@ namespace CtrlSetupLib
         /// </summary>
         public ResultCode GetControllerVersion(out ushort[] version)
         {
-            version = new ushort[4];
+            version = new ushort[WBConst.VER_ITEM_CNT];
             ResultCode result;
             result = SendRecvWBMsg((uint)WBMSG.WM_WB_GET_CONTROLLER_VER, (uint)WBMSG.WM_WB_RSP_CONTROLLER_VER, 1, 0);
             if (result != ResultCode.OK)

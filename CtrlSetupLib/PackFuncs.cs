@@ -74,7 +74,7 @@ namespace CtrlSetupLib
                     fHeader.checkSum = 0;
                     fHeader.lastModify = DateTime.Now;
                     fHeader.macAddr = PhysicalAddress.None;
-                    fHeader.extra = "".PadLeft(11, ' ');
+                    fHeader.extra = "".PadLeft(WBConst.EXTRA_SIZE, ' ');
 
                     int offset = 0;
                     rc = WriteCommonFileHeader(fs, fHeader, out offset);
