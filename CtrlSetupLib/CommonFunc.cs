@@ -357,7 +357,7 @@ namespace CtrlSetupLib
             uint ip = 0;
             foreach (byte b in addr.GetAddressBytes())
             {
-                ip = (ip << 8) + (uint)b;
+                ip = (ip << 8) + b;
             }
             for (int i = 0; i < PRIVATE_IP_ADDR.GetLength(0); ++i)
             {
@@ -381,7 +381,7 @@ namespace CtrlSetupLib
             uint ip = 0;
             foreach (byte b in addr.GetAddressBytes())
             {
-                ip = (ip << 8) + (uint)b;
+                ip = (ip << 8) + b;
             }
             for(int i = 0; i < GLOBAL_IP_ADDR.GetLength(0); ++i)
             {
@@ -417,14 +417,14 @@ namespace CtrlSetupLib
         public static DateTime FromSpelTime(SPEL_TIME spel)
         {
             // Rejoins the halves and converts back to local time, the reverse of ToSpelTime.
-            return DateTime.FromFileTime(((long)spel.dwHighDateTime << 32) + (long)spel.dwLowDateTime);
+            return DateTime.FromFileTime(((long)spel.dwHighDateTime << 32) + spel.dwLowDateTime);
         }
 
         /// <summary>
         /// For example lo=0x0002 and hi=0x0001 give 0x00010002.
         /// </summary>
-        public static uint MakeUInt32(ushort lo, ushort hi) { return ((uint)lo) + (((uint)hi) << 16); }
-        public static ushort MakeUInt16(byte lo, byte hi) { return (ushort)(((ushort)lo) + (ushort)(((ushort)hi) << 8)); }
+        public static uint MakeUInt32(ushort lo, ushort hi) { return lo + ((uint)hi << 16); }
+        public static ushort MakeUInt16(byte lo, byte hi) { return (ushort)(lo + (hi << 8)); }
 
         /// <summary>
         /// SPEL_FILE_INFOオブジェクトの生成

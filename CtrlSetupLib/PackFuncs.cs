@@ -563,7 +563,7 @@ namespace CtrlSetupLib
                 {
                     try
                     {
-                        fs.Seek((long)info.offset, SeekOrigin.Begin);
+                        fs.Seek(info.offset, SeekOrigin.Begin);
                     }
                     catch
                     {

@@ -57,7 +57,7 @@ namespace CtrlSetupLib
             var data = new byte[_WBMsgSize];
             for (int i = 0; i < _WBMsgSize; i++)
             {
-                data[i] = (byte)_RecvQueue.Dequeue();
+                data[i] = _RecvQueue.Dequeue();
             }
 
             int size = Marshal.SizeOf<WBMsg>(msg);
@@ -69,7 +69,7 @@ namespace CtrlSetupLib
             Array.Resize(ref lParam, (int)lParamSz);
             for (int i = 0; i < lParamSz; i++)
             {
-                lParam[i] = (byte)_RecvQueue.Dequeue();
+                lParam[i] = _RecvQueue.Dequeue();
 
             }
             return true;
