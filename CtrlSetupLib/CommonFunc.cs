@@ -432,7 +432,7 @@ namespace CtrlSetupLib
         /// <param name="file">ファイルパス</param>
         /// <param name="info">生成するオブジェクト</param>
         /// <returns>OK</returns>
-        public static ResultCode CreateSpelFileInfo(in string file, out SPEL_FILE_INFO info)
+        public static unsafe ResultCode CreateSpelFileInfo(in string file, out SPEL_FILE_INFO info)
         {
             info = new SPEL_FILE_INFO();
             // 属性の取得
@@ -458,7 +458,7 @@ namespace CtrlSetupLib
                 return ret;
             }
             // cExt is a fixed buffer; only its first element is cleared here.
-            info.cExt.FixedElementField = 0;
+            info.cExt[0] = 0;
             // 作成日時
             info.tCreation = ToSpelTime(File.GetCreationTime(file));
             // 最終更新日時

@@ -36,18 +36,12 @@ namespace CtrlSetupLib
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct SPEL_FILE_INFO
+    public unsafe struct SPEL_FILE_INFO
     {
-        [StructLayout(LayoutKind.Sequential, Size = 2)]
-        public struct ExtBuffer
-        {
-            public byte FixedElementField;
-        }
-
         public uint dwAttr;
         public uint dwFileSize;
         public ushort wCheckSum;
-        public ExtBuffer cExt;
+        public fixed byte cExt[2];
         public SPEL_TIME tCreation;
         public SPEL_TIME tLastWrite;
         public SPEL_TIME tLastAccess;
